@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class CreamSkill : TsumSkillColliderScan
+{
+    /// <summary>
+    /// Every area gets a circle whose radius is skillValue.
+    /// </summary>
+    protected override void SetConfig()
+    {
+        foreach (var tsumSkillCollider in tsumSkillColliderArray)
+        {
+            tsumSkillCollider.SetCircleRadius(skillValue);
+        }
+    }
+}

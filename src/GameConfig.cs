@@ -1,0 +1,6 @@
+/// <summary>
+/// Holds no members, so any instance carries no settings.
+/// </summary>
+public class GameConfig
+{
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Timer = TimerManager.Timer;
+
+
+/// <summary>
+/// Show and Close only defer to the base dialog.
+/// </summary>
+public class GiftListDialog : Dialog
+{
+    public static void ShowDialog()
+    {
+        DialogUtil.ShowDialog(nameof(GiftListDialog));
+    }
+
+    public override void Show()
+    {
+        base.Show();
+    }
+
+    public override void Close()
+    {
+        base.Close();
+    }
+}

@@ -1,0 +1,10 @@
+public enum ParticleMoveType
+{
+    /// <summary>
+    /// Explicit values hold each number steady if members are reordered.
+    /// </summary>
+    LeftUp = 0,
+    LeftUpSmall = 1,
+    RightUpSmall = 2,
+    Circle = 3,
+}
