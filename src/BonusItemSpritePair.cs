@@ -5,8 +5,25 @@ using UnityEngine;
 /// type.
 /// </summary>
 [System.Serializable]
-public class BonusItemSpritePair
-{
-    public BonusItemType ItemType;
-    public Sprite Sprite;
+public class BonusItemSpritePair{
+	[SerializeField]
+	private BonusItemType itemType;
+	[SerializeField]
+	private Sprite sprite;
+
+	public BonusItemType ItemType
+	{
+		get
+		{
+			return itemType;
+		}
+	}
+
+	public Sprite Sprite
+	{
+		get
+		{
+			return sprite;
+		}
+	}
 }

@@ -136,18 +136,18 @@ public class FacebookLogin : BaseLogin
     private void RequestProfile()
     {
         LoadingDialog2.StartLoading();
-        FB.API("/me?fields=id,first_name,last_name,name,email,picture", HttpMethod.GET, HandleProfile, new Dictionary<string, string>());
+        FB.API("/me?fields=id,first_name,last_name,name,email,picture", Facebook.Unity.HttpMethod.GET, HandleProfile, new Dictionary<string, string>());
     }
 
     private void RequestProfilePic()
     {
-        FB.API("/me/picture?type=square&height=128&width=128", HttpMethod.GET, HandleProfilePic);
+        FB.API("/me/picture?type=square&height=128&width=128", Facebook.Unity.HttpMethod.GET, HandleProfilePic);
     }
 
     private void RequestFriends()
     {
         LoadingDialog2.StartLoading();
-        FB.API("/me/friends", HttpMethod.GET, HandleFriends, new Dictionary<string, string>());
+        FB.API("/me/friends", Facebook.Unity.HttpMethod.GET, HandleFriends, new Dictionary<string, string>());
     }
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Timer = TimerManager.Timer;
 
 public class GameFinishDialogContext : DialogContext
 {

@@ -801,9 +801,9 @@ public class GuideGameBoard : MonoBehaviour
             int count1 = 10;
             int isGenBubble2 = isGenBubble && !isBubbleExplode ? 1 : 0;
             GenerateBlocks(count1, isGenBubble2);
-            foreach (var block in blocks)
+            foreach (var item in blocks)
             {
-                UnityUtil.SetAlpha(block.transform.GetChild(0).GetComponent<SpriteRenderer>(), 1f);
+                UnityUtil.SetAlpha(item.transform.GetChild(0).GetComponent<SpriteRenderer>(), 1f);
             }
         }
     }

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using Timer = TimerManager.Timer;
 
 /// <summary>
 /// Type and IsMaxLevel are only carried here; their meaning comes from the code that reads them.

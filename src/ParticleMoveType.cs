@@ -7,4 +7,6 @@ public enum ParticleMoveType
     LeftUpSmall = 1,
     RightUpSmall = 2,
     Circle = 3,
+    径左下方直线移动 = 4,
+    径右下方直线移动 = 5,
 }

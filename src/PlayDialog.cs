@@ -2,29 +2,6 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using System.Linq;
-[System.Serializable]
-public class BonusItemSpritePair{
-	[SerializeField]
-	private BonusItemType itemType;
-	[SerializeField]
-	private Sprite sprite;
-
-	public BonusItemType ItemType
-	{
-		get
-		{
-			return itemType;
-		}
-	}
-
-	public Sprite Sprite
-	{
-		get
-		{
-			return sprite;
-		}
-	}
-}
 public class PlayDialog : Dialog {
 	[SerializeField]
 	private RectTransform contentTransform;
@@ -110,7 +87,7 @@ public class PlayDialog : Dialog {
 					}
 				}
 				GameSession.StartSession(gameBonusItems);
-				GameEvents.HomeStartReduceEnergy();
+				GameEvents.HomeStartReduceEnergy.Invoke();
 
 				UserBehavior.Instance.BonusItemsPlay();
 			}

@@ -1,0 +1,11 @@
+namespace GameEnums
+{
+}
+
+namespace PublicSDK
+{
+}
+
+namespace Helpers.Localization
+{
+}
