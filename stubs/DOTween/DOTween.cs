@@ -37,6 +37,7 @@ namespace DG.Tweening
         static TweenManager()
         {
             Player.AddTicker(Tick);
+            Player.AddReset(() => DOTween.KillAll());
         }
 
         internal static void Add(Tween t)
@@ -75,7 +76,8 @@ namespace DG.Tweening
                 }
                 catch (Exception e)
                 {
-                    Debug.Log("DOTween: tween stopped by an exception: " + e);
+                    Player.Errors.Add(e);
+                    Debug.LogError("DOTween: tween stopped by an exception: " + e);
                     t.MarkKilled();
                 }
                 if (t.active && t.isComplete && t.autoKill)
@@ -140,7 +142,8 @@ namespace DG.Tweening
             }
             catch (Exception e)
             {
-                Debug.Log("DOTween: callback error: " + e);
+                Player.Errors.Add(e);
+                Debug.LogError("DOTween: callback error: " + e);
             }
         }
     }

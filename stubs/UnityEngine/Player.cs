@@ -47,6 +47,14 @@ namespace UnityEngine
             tickers.Add(tick);
         }
 
+        static readonly List<Action> resets = new List<Action>();
+
+        /// <summary>Registers what a fresh start clears besides the objects, such as running tweens.</summary>
+        public static void AddReset(Action reset)
+        {
+            resets.Add(reset);
+        }
+
         /// <summary>Runs one frame of the player loop.</summary>
         public static void Step()
         {
@@ -114,6 +122,10 @@ namespace UnityEngine
                 }
             }
             objects.Clear();
+            foreach (Action reset in resets)
+            {
+                reset();
+            }
             destroyQueue.Clear();
             awoken.Clear();
             started.Clear();
