@@ -60,7 +60,7 @@ public static class Program
                 Player.Run(Settle);
                 break;
             case "wait":
-                Player.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+                Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
                 break;
             case "show":
                 Show();
@@ -72,6 +72,17 @@ public static class Program
                 break;
         }
         return true;
+    }
+
+    /// <summary>Runs frames at the pace of real time, so answers from the game server can arrive.</summary>
+    static void Wait(float seconds)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        for (int i = 1; i <= (int)Math.Round(seconds / Player.FrameTime) && !Application.quitRequested; i++)
+        {
+            Player.Step();
+            System.Threading.Thread.Sleep(Math.Max(0, (int)(i * Player.FrameTime * 1000 - clock.ElapsedMilliseconds)));
+        }
     }
 
     /// <summary>Taps the newest active button with that name.</summary>

@@ -8,10 +8,13 @@ public static class Scenes
 {
     public static void Register()
     {
-        SceneManager.Register("Home", "MainController", "CoinSetter", "DiamondSetter", "EnergyGroup", "ExpSetter",
-            "LevelChestButton", "CollectionChestButton", "HomePlayBtnAnim", "ReduceEnergyAnim", "MainGiftEffectController",
-            "SoundManager", "TsumAssetManager", "PaymentController");
-        SceneManager.Register("Game", "SoundManager", "TsumAssetManager");
+        SceneManager.Register("Home", "MainController", "Scenes/Home/CoinSetter", "Scenes/Home/DiamondSetter", "Scenes/Home/EnergyGroup", "ExpSetter",
+            "Scenes/Home/LevelChestButton", "Scenes/Home/CollectionChestButton", "HomePlayBtnAnim", "ReduceEnergyAnim", "MainGiftEffectController",
+            "SoundManager", "Prefabs/TsumAssetManager", "Prefabs/PaymentController");
+        SceneManager.Register("Game", "Scenes/Game/GameController", "Scenes/Game/GameBoard", "Scenes/Game/LineDrawer", "Scenes/Game/TsumGroup",
+            "Scenes/Game/FeverGroup", "Scenes/Game/FeverEffectController", "Scenes/Game/GameFinalReward", "Scenes/Game/ExplodeEffects",
+            "Scenes/Game/ConnectionText", "Scenes/Game/CoinsText", "Scenes/Game/FeverBounsText", "Scenes/Game/SoundManager",
+            "Prefabs/TsumAssetManager", "ReduceEnergyAnim");
         SceneManager.Register("Guide", "SoundManager", "TsumAssetManager");
     }
 }

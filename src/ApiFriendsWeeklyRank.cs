@@ -26,7 +26,7 @@ public class ApiFriendsWeeklyRank : BaseAPI
 
     /// <summary>
     /// {
-    ///    "code": 200,
+    ///    "code": 0,
     ///    "message": "OK",
     ///    "data": {
     ///      "lists": [{

@@ -25,7 +25,7 @@ public class ApiGiftList : BaseAPI
     }
 
     /// {
-    ///    "code": 200,
+    ///    "code": 0,
     ///    "message": "OK",
     ///    "data": {
     ///      "lists": [
@@ -34,7 +34,8 @@ public class ApiGiftList : BaseAPI
     ///        "giftType": 3,
     ///        "userId": "...",
     ///        "userName": "...",
-    ///        "giftId": "1"
+    ///        "giftId": "1",
+    ///        "time": 1549007300
     ///      }]
     ///    },
     ///    "timestamp": 1549007366

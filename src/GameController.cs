@@ -37,6 +37,10 @@ public class GameController : BaseController
         
         // 用户行为数据这里有些特殊
         UserBehavior.Instance.PlayStart(AccountRecord.Instance.TotalPlayTimes + 1);
+
+        SoundManager.ReadySound();
+        GameEvents.GameStartReadyGo.Invoke();
+        Timer.Schedule(1f, () => { SoundManager.GoSound(); GameEvents.GameReady.Invoke(); }, this);
     }
 
     private void OnGameReady()

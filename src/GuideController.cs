@@ -37,6 +37,9 @@ public class GuideController : MonoBehaviour
         GameEvents.GuideGameOver.AddListener(GameOver);
 
         UserBehavior.Instance.PlayStart(AccountRecord.Instance.TotalPlayTimes + 1);
+        SoundManager.ReadySound();
+        GameEvents.GameStartReadyGo.Invoke();
+        Timer.Schedule(1f, () => { SoundManager.GoSound(); GameEvents.GameReady.Invoke(); }, this);
     }
 
     void OnGameReady()

@@ -49,9 +49,13 @@ public class LevelInfoGroup : MonoBehaviour
 
         proFrameWidth = proFrame.sizeDelta.x;
 
-        // This class has no matching RemoveListener, unlike SkillInfoGroup.
         GameEvents.UpGradeLevel.AddListener(Init);
 
+    }
+
+    private void OnDestroy()
+    {
+        GameEvents.UpGradeLevel.RemoveListener(Init);
     }
 
     void OnAddClick()

@@ -57,7 +57,7 @@ public class LoginButton : MonoBehaviour
     public void OnLoginFail(string error)
     {
         GameEvents.UserLoginFail.Invoke(error);
-        ErrorMsgDialog.ShowMsg("Login fail, please tray again!");
+        ErrorMsgDialog.ShowMsg("Login fail, please try again!");
     }
 
     private void OnDestroy()

@@ -8,6 +8,7 @@ public class MainController : BaseController
     [SerializeField] private MButton settingBtn;
     [SerializeField] private MButton collectionBtn;
     [SerializeField] private MButton leaderBoardBtn;
+    [SerializeField] private MButton giftBtn;
 
     private void Start()
     {
@@ -47,6 +48,7 @@ public class MainController : BaseController
         settingBtn.onClick.AddListener(OnSettingClicked);
         collectionBtn.onClick.AddListener(OnCollectionClicked);
         leaderBoardBtn.onClick.AddListener(OnLeaderBoardClicked);
+        giftBtn.onClick.AddListener(OnGiftClicked);
     }
 
     private void OnDestroy()
@@ -93,6 +95,12 @@ public class MainController : BaseController
         });
         // Logged on tap, before the click animation finishes, unlike Play and Settings.
         UserBehavior.Instance.HomeRanking();
+    }
+
+    public void OnGiftClicked()
+    {
+        giftBtn.PlayClickAnimation(GiftListDialog.ShowDialog);
+        UserBehavior.Instance.MailBoxEntrance();
     }
 
     public void OnCollectionClicked()

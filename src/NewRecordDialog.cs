@@ -146,7 +146,7 @@ public class NewRecordDialog : Dialog<NewRecordDialogContext>
                 SceneNavigator.GoHome();
             }
 
-            Close();
+            base.Close();
         },true);
     }
 

@@ -1,7 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Shown in the friends ranking while logged out; opens the login dialog.
+/// Shown in the friends ranking while logged out; opens the login dialog. A login there is
+/// announced as the settings login announces it, so the home screen syncs friends, and this
+/// button goes away.
 /// </summary>
 public class PlayWithFriendsBtn : MonoBehaviour
 {
@@ -14,6 +16,16 @@ public class PlayWithFriendsBtn : MonoBehaviour
 
     private void OnLoginClick()
     {
-        loginBtn.PlayClickAnimation(() => UserLoginDialog.Open(null));
+        loginBtn.PlayClickAnimation(() => UserLoginDialog.Open(OnLoginSuccess));
+    }
+
+    private void OnLoginSuccess(UserInfo userInfo)
+    {
+        GameEvents.UserLoginSuccess.Invoke(userInfo);
+        GameEvents.LoginSuccessSetActive.Invoke(false);
+        if (this != null)
+        {
+            Destroy(gameObject);
+        }
     }
 }

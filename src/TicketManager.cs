@@ -250,6 +250,21 @@ public class TicketManager
     #region 发送道具至邮箱
 
     /// <summary>
+    /// Each gift sent to the mail is appended to PlayerPrefs "local_gifts", which the gift box lists
+    /// and GiftCell rewrites once the gift is claimed.
+    /// </summary>
+    static TicketManager()
+    {
+        GameEvents.ReceiveTicket.AddListener(gift =>
+        {
+            var localGifts = PlayerPrefs.GetString("local_gifts");
+            var giftArray = string.IsNullOrEmpty(localGifts) ? new SimpleJSON.JSONArray() : SimpleJSON.JSONNode.Parse(localGifts).AsArray;
+            giftArray.Add(GiftItem.ParseObjectToString(gift));
+            PlayerPrefs.SetString("local_gifts", giftArray.ToString());
+        });
+    }
+
+    /// <summary>
     /// 发送关卡道具至邮箱
     /// </summary>
     public void SendLevelTicketToMail(int count, int num)

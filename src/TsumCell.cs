@@ -106,8 +106,12 @@ public class TsumCell : MonoBehaviour
     private void Start()
     {
         selectBtn.onClick.AddListener(OnSelectClick);
-        // This listener is never removed.
         GameEvents.UpGradeLevelTsumCell.AddListener(Refresh);
+    }
+
+    private void OnDestroy()
+    {
+        GameEvents.UpGradeLevelTsumCell.RemoveListener(Refresh);
     }
 
     void OnSelectClick()

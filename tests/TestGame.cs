@@ -57,7 +57,8 @@ public abstract class TestGame : IDisposable
                     continue;
                 }
                 bool behaviour = typeof(UnityEngine.Object).IsAssignableFrom(type);
-                f.SetValue(null, behaviour || f.GetValue(null) == null || f.FieldType != type ? null : Activator.CreateInstance(type, true));
+                bool eager = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+                f.SetValue(null, behaviour || !eager || f.GetValue(null) == null || f.FieldType != type ? null : Activator.CreateInstance(type, true));
             }
         }
     }

@@ -111,19 +111,19 @@ namespace GameServer
         }
 
         /// <summary>
-        /// ?userId=. data.lists: the user and the user's friends with this week's best score, highest
-        /// first.
+        /// ?userId=. data.lists: the user's friends with this week's best score, highest first. The
+        /// user is not listed: the game adds its own "You" row.
         /// </summary>
         public Dictionary<string, object> WeekHot(string userId)
         {
             lock (gate)
             {
                 var user = FindUser(userId);
-                var rows = new List<User> { user };
+                var rows = new List<User>();
                 foreach (var key in user.FriendKeys)
                 {
                     User friend;
-                    if (usersByUniqId.TryGetValue(key, out friend) && !rows.Contains(friend))
+                    if (usersByUniqId.TryGetValue(key, out friend) && friend != user && !rows.Contains(friend))
                     {
                         rows.Add(friend);
                     }
@@ -195,7 +195,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// {userId, data:[giftId, ...]}. Removes those of the listed gifts that belong to the user.
+        /// {userId, data:[giftId, ...]}. Removes those of the listed gifts that belong to the user; a
+        /// call that finds none of them (already claimed) is refused.
         /// </summary>
         public Dictionary<string, object> ReceiveGifts(JsonElement body)
         {
@@ -207,7 +208,10 @@ namespace GameServer
                 {
                     giftIds.Add(AsString(giftId));
                 }
-                gifts.RemoveAll(gift => gift.ToUserId == user.Id && giftIds.Contains(gift.Id));
+                if (gifts.RemoveAll(gift => gift.ToUserId == user.Id && giftIds.Contains(gift.Id)) == 0)
+                {
+                    throw new RequestException(400, "No such gift");
+                }
                 return new Dictionary<string, object>();
             }
         }

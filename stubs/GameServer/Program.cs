@@ -1,6 +1,7 @@
-// Stand-in for the game's server, as its own program: `GameServer PORT` serves until killed or until standard input closes.
+// Stand-in for the game's server, as its own program: `GameServer PORT` serves until killed (Ctrl+C).
 using System;
 using System.Globalization;
+using System.Threading;
 
 namespace GameServer
 {
@@ -19,8 +20,7 @@ namespace GameServer
             host.Start();
             Console.WriteLine("GameServer listening on " + host.Url);
 
-            Console.In.ReadToEnd();
-            host.Stop();
+            Thread.Sleep(Timeout.Infinite);
             return 0;
         }
     }

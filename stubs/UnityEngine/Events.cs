@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Events: UnityEvent and its generic forms, invoked in the order listeners were added.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -12,6 +13,9 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
+
+        /// <summary>Calls set in a prefab file, as the inspector would; they run first and RemoveAllListeners keeps them.</summary>
+        internal readonly List<Delegate> persistent = new List<Delegate>();
 
         protected void Add(Delegate listener)
         {
@@ -30,7 +34,7 @@ namespace UnityEngine.Events
 
         protected Delegate[] Snapshot()
         {
-            return listeners.ToArray();
+            return persistent.Concat(listeners).ToArray();
         }
     }
 

@@ -1,6 +1,8 @@
 // Stand-in for Unity's rendering, animation, audio and asset types: renderers, canvases, animators, audio, sprites, textures, the main camera and colour parsing. They keep their state and draw nothing.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -126,16 +128,65 @@ namespace UnityEngine
     }
 
     /// <summary>
+    /// An animation event of the clip a trigger starts: functionName is called on the animator's
+    /// object when that clip has played time seconds.
+    /// </summary>
+    [Serializable]
+    public class AnimationEvent
+    {
+        public string trigger;
+        public float time;
+        public string functionName;
+    }
+
+    /// <summary>
     /// Every state lasts one second of unscaled time: normalizedTime counts from 0 when the
-    /// animator is created and again after each Play.
+    /// animator is created and again after each Play. SetTrigger plays the clip's events given in
+    /// the prefab file (m_Events); a new trigger, or the object going inactive, drops the rest.
     /// </summary>
     public class Animator : Behaviour
     {
         private const float StateLength = 1f;
+        private static readonly List<Animator> playing = new List<Animator>();
         private float startTime = Time.unscaledTime;
+        private float triggerTime;
+        [SerializeField] private AnimationEvent[] m_Events = new AnimationEvent[0];
+        private readonly List<AnimationEvent> pending = new List<AnimationEvent>();
+
+        static Animator()
+        {
+            Player.AddTicker(FireEvents);
+            Player.AddReset(playing.Clear);
+        }
 
         public void SetTrigger(string name)
         {
+            triggerTime = Time.unscaledTime;
+            pending.Clear();
+            pending.AddRange(m_Events.Where(e => e.trigger == name).OrderBy(e => e.time));
+            if (pending.Count > 0 && !playing.Contains(this))
+            {
+                playing.Add(this);
+            }
+        }
+
+        static void FireEvents()
+        {
+            foreach (Animator a in playing.ToArray())
+            {
+                while (a.pending.Count > 0 && !a.destroyed && a.enabled && a.gameObject.activeInHierarchy
+                    && a.pending[0].time <= Time.unscaledTime - a.triggerTime + 1e-4f)
+                {
+                    string function = a.pending[0].functionName;
+                    a.pending.RemoveAt(0);
+                    Player.Guard(() => a.gameObject.SendMessage(function, null));
+                }
+                if (a.pending.Count == 0 || a.destroyed || !a.enabled || !a.gameObject.activeInHierarchy)
+                {
+                    a.pending.Clear();
+                    playing.Remove(a);
+                }
+            }
         }
 
         public void Play(int stateNameHash)
