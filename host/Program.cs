@@ -13,6 +13,7 @@ using UnityEngine.UI;
 public static class Program
 {
     const float Settle = 1f;
+    const float RealTimeWait = 2f;
 
     public static int Main(string[] args)
     {
@@ -49,15 +50,15 @@ public static class Program
         {
             case "click":
                 Click(words[1]);
-                Player.Run(Settle);
+                Wait(Settle);
                 break;
             case "drag":
                 Drag(words.Skip(1).Select(Point).ToArray());
-                Player.Run(Settle);
+                Wait(Settle);
                 break;
             case "key":
                 Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
-                Player.Run(Settle);
+                Wait(Settle);
                 break;
             case "wait":
                 Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
@@ -75,13 +76,20 @@ public static class Program
     }
 
     /// <summary>Runs frames at the pace of real time, so answers from the game server can arrive.</summary>
+    /// <summary>
+    /// Lets game time pass: the first seconds at the player's pace, so that the server's answers
+    /// arrive, the rest at once.
+    /// </summary>
     static void Wait(float seconds)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
         for (int i = 1; i <= (int)Math.Round(seconds / Player.FrameTime) && !Application.quitRequested; i++)
         {
             Player.Step();
-            System.Threading.Thread.Sleep(Math.Max(0, (int)(i * Player.FrameTime * 1000 - clock.ElapsedMilliseconds)));
+            if (i * Player.FrameTime <= RealTimeWait)
+            {
+                System.Threading.Thread.Sleep(Math.Max(0, (int)(i * Player.FrameTime * 1000 - clock.ElapsedMilliseconds)));
+            }
         }
     }
 

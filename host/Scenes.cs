@@ -15,6 +15,8 @@ public static class Scenes
             "Scenes/Game/FeverGroup", "Scenes/Game/FeverEffectController", "Scenes/Game/GameFinalReward", "Scenes/Game/ExplodeEffects",
             "Scenes/Game/ConnectionText", "Scenes/Game/CoinsText", "Scenes/Game/FeverBounsText", "Scenes/Game/SoundManager",
             "Prefabs/TsumAssetManager", "ReduceEnergyAnim");
-        SceneManager.Register("Guide", "SoundManager", "TsumAssetManager");
+        SceneManager.Register("Guide", "Scenes/Guide/GuideController", "Scenes/Guide/GuideGameBoard", "Scenes/Guide/GuideCanvas", "Scenes/Game/LineDrawer",
+            "Scenes/Game/TsumGroup", "Scenes/Game/FeverGroup", "Scenes/Game/FeverEffectController", "Scenes/Game/ExplodeEffects",
+            "Scenes/Game/ConnectionText", "Scenes/Game/CoinsText", "Scenes/Game/FeverBounsText", "Scenes/Game/SoundManager", "Prefabs/TsumAssetManager");
     }
 }

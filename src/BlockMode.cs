@@ -116,6 +116,7 @@ public class TsumGroup : MonoBehaviour {
             progressImg.sprite = fullSprite;
             PlayTsumFullAnimation();
             ScoreManager.Instance.TsumEnter();
+            GameEvents.GuideStartTsumEnter.Invoke();
         }
     }
 

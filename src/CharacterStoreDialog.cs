@@ -88,11 +88,11 @@ public class CharacterStoreDialog : Dialog
     
     public void OnConfirmPurchaseNormalBox()
     {
-        // hasNormalTicket was set when the dialog opened and is not cleared when the count later
-        // hits zero.
+        // hasNormalTicket is cleared when the last ticket is used, so the next chest costs coins.
         if (hasNormalTicket)
         {
             TicketManager.Instance.UseNormalChestTicket(1);
+            hasNormalTicket = TicketManager.Instance.NormalChestTicket > 0;
             normalText.text = TicketManager.Instance.NormalChestTicket.ToString();
         }
         else

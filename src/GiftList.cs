@@ -3,9 +3,10 @@ using SimpleJSON;
 using UnityEngine;
 
 /// <summary>
-/// The gift box of GiftListDialog: the server's gifts (ApiGiftList, the cached list first, then the
-/// fresh one) followed by the local ticket gifts kept in PlayerPrefs "local_gifts", one GiftCell
-/// in its own container each. A claimed gift (GameEvents.GiftChecked) leaves the list.
+/// The gift box of GiftListDialog: the server's gifts (ApiGiftList, always asked afresh, since a
+/// cached list would offer gifts already claimed) followed by the local ticket gifts kept in
+/// PlayerPrefs "local_gifts", one GiftCell in its own container each. A claimed gift
+/// (GameEvents.GiftChecked) leaves the list.
 /// </summary>
 public class GiftList : MonoBehaviour
 {
@@ -25,8 +26,7 @@ public class GiftList : MonoBehaviour
         new ApiGiftList(gameObject)
         {
             OnSuccess = OnApiSuccess,
-            OnError = OnApiError,
-            OnCacheRestore = OnApiSuccess
+            OnError = OnApiError
         }.Request(true);
     }
 

@@ -35,8 +35,8 @@ public class TsumSkillAnimation : MonoBehaviour
         skillAnimator.Play(0);
 
         maskImage.SetAlpha(0);
-        // DOFade depends on the tween being set to ignore timeScale to advance while time is 0.
-        maskImage.DOFade(0.8F, 0.15F);
+        // The fade ignores timeScale so it advances while time is 0.
+        maskImage.DOFade(0.8F, 0.15F).SetUpdate(true);
 
         SetConfig();
         // Started by name so OnExit can stop it with the same string.
@@ -76,7 +76,7 @@ public class TsumSkillAnimation : MonoBehaviour
 
     public void OnExit()
     {
-        canvasGroup.DOFade(0F, 0.1F).OnComplete(() =>
+        canvasGroup.DOFade(0F, 0.1F).SetUpdate(true).OnComplete(() =>
         {
             // Restoring time before ExecuteSkill and the finish event means listeners run with
             // play resumed.

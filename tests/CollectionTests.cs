@@ -44,7 +44,6 @@ public class CollectionTests : TestGame
     /// <summary>Buys the store's normal chest with what the confirm dialog asks, and taps the chest open.</summary>
     static void BuyNormalChest()
     {
-        Click("shopBtn");
         Click("normalChest");
         Click("okBtn");
         Click("tapTopOpenButton");
@@ -102,6 +101,7 @@ public class CollectionTests : TestGame
         }
         AccountRecord.Instance.AddCoins(12000);
         OpenCollection();
+        Click("shopBtn");
 
         BuyNormalChest();
         Click("okButton");
@@ -126,12 +126,20 @@ public class CollectionTests : TestGame
         Collection.OpenBox(7);
         TicketManager.Instance.GetNormalChestTicket(1);
         OpenCollection();
+        Click("shopBtn");
 
         BuyNormalChest();
 
         Character drawn = Collection.GetCollectedCharacter(7);
         Assert.Equal(2, drawn.SkillLevel);
         Assert.Equal(0, drawn.CollectedBoxCount);
+        Assert.Equal(0, TicketManager.Instance.NormalChestTicket);
+        Assert.Equal(0, AccountRecord.Instance.Coins);
+
+        Click("okButton");
+        AccountRecord.Instance.AddCoins(10000);
+        BuyNormalChest();
+        Assert.Equal(1, drawn.CollectedBoxCount);
         Assert.Equal(0, TicketManager.Instance.NormalChestTicket);
         Assert.Equal(0, AccountRecord.Instance.Coins);
         NoErrors();

@@ -43,8 +43,7 @@ public class HomeTests : TestGame
         Click("btnFeedBack");
         Click("btnRateUs");
         Click("star5");
-        Assert.NotNull(Named("fivePanel"));
-        Click("submit");
+        Click("rateBtn");
         Assert.Null(Find<RateUsDialog>());
         Click("btnClose");
         Assert.Null(Find<SettingDialog>());
@@ -52,6 +51,7 @@ public class HomeTests : TestGame
         Assert.Contains("ReportEvent settings feedback", log.ToString());
         Assert.Contains("ReportEvent settings rate_us", log.ToString());
         Assert.Contains("ContactUs", log.ToString());
+        Assert.Contains("RateUs", log.ToString());
 
         SoundManager.isQuiet = false;
         Load("Home");
@@ -103,8 +103,7 @@ public class HomeTests : TestGame
         Load("Home");
         Wait(1);
         Assert.Equal(5, KVStorage.GetInt("Guide_step"));
-        // The claim button's inspector call.
-        Find<GuideGiftDialog>().OnCliamClick();
+        Click("claimBtn");
         Wait(3);
         Assert.Equal(2000, AccountRecord.Instance.Coins);
         Assert.Equal(20, AccountRecord.Instance.Diamonds);
@@ -149,7 +148,7 @@ public class HomeTests : TestGame
         ErrorMsgDialog.ShowMsg("Login fail", () => closed = true);
         Wait(1);
         Assert.Equal("Login fail", TextOf("txtMessage"));
-        Key(KeyCode.Escape);
+        Click("okBtn");
         Assert.True(closed);
 
         ShopMsgDialog.ShowMsg("Purchase success.");

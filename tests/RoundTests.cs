@@ -10,13 +10,20 @@ using Xunit;
 /// </summary>
 public class RoundTests : TestGame
 {
-    /// <summary>Home with the tutorial done, Play, Start, and the board dropped after ready-go.</summary>
-    protected static void StartRound()
+    /// <summary>Home with the tutorial done and these coins, then Play.</summary>
+    protected static void OpenPlayDialog(int coins)
     {
         Load("Home");
         KVStorage.SetInt("Guide_step", 5);
+        AccountRecord.Instance.AddCoins(coins);
         Wait(1);
         Click("playBtn");
+    }
+
+    /// <summary>Play, Start, and the board dropped after ready-go.</summary>
+    protected static void StartRound()
+    {
+        OpenPlayDialog(0);
         Click("startBtn");
         Wait(3);
     }
@@ -96,6 +103,71 @@ public class RoundTests : TestGame
     }
 
     [Fact]
+    public void BonusItemsCostCoinsOrATicketGivenBackOnDeselect()
+    {
+        TicketManager.Instance.GetTimeTicket(1);
+        OpenPlayDialog(1000);
+        Assert.NotNull(Find<PlayDialog>());
+        Click("ScoreItem");
+        Click("TimeItem");
+        Assert.Equal(500, AccountRecord.Instance.Coins);
+        Assert.Equal(0, TicketManager.Instance.TimeTicket);
+        Click("ScoreItem");
+        Click("TimeItem");
+        Assert.Equal(1000, AccountRecord.Instance.Coins);
+        Assert.Equal(1, TicketManager.Instance.TimeTicket);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ClosingThePlaySetupGivesBackItsItems()
+    {
+        TicketManager.Instance.GetTimeTicket(1);
+        OpenPlayDialog(1000);
+        Click("ScoreItem");
+        Click("TimeItem");
+        Click("backBtn");
+        Assert.Equal(1000, AccountRecord.Instance.Coins);
+        Assert.Equal(1, TicketManager.Instance.TimeTicket);
+        Assert.Null(Find<PlayDialog>());
+        NoErrors();
+    }
+
+    [Fact]
+    public void TooFewCoinsOpenTheCoinsShop()
+    {
+        OpenPlayDialog(400);
+        Click("ScoreItem");
+        Assert.Equal(400, AccountRecord.Instance.Coins);
+        Assert.NotNull(Find<CoinsDialog>());
+        NoErrors();
+    }
+
+    [Fact]
+    public void NoLivesOpenTheEnergyShop()
+    {
+        OpenPlayDialog(0);
+        AccountRecord.Instance.ReduceEnergy(AccountRecord.InitEnergy);
+        Click("startBtn");
+        Wait(3);
+        Assert.Equal("Home", SceneManager.GetActiveScene().name);
+        Assert.NotNull(Find<EnergyDialog>());
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheTimeItemLengthensTheRound()
+    {
+        OpenPlayDialog(1000);
+        Click("TimeItem");
+        Click("startBtn");
+        Wait(3);
+        Assert.Equal(0, AccountRecord.Instance.Coins);
+        Assert.Equal(63, AfterTick());
+        NoErrors();
+    }
+
+    [Fact]
     public void StartSpendsALifeAndDropsTheBoard()
     {
         StartRound();
@@ -126,6 +198,17 @@ public class RoundTests : TestGame
         StartRound();
         Block[] three = LinkedThree();
         Drag(three.Concat(new[] { three[1] }).Select(b => (Vector2)b.transform.position).ToArray());
+        Wait(3);
+        Assert.Equal(0, Score());
+        Assert.Equal(45, Board().Count);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AChainOfTwoClearsNothing()
+    {
+        StartRound();
+        DragOver(Row(2));
         Wait(3);
         Assert.Equal(0, Score());
         Assert.Equal(45, Board().Count);
@@ -200,7 +283,7 @@ public class RoundTests : TestGame
     public void PauseFreezesTheClockAndOffersContinueRetryAndHome()
     {
         StartRound();
-        Key(KeyCode.Escape);
+        Click("pauseBtn");
         string time = TextOf("countDownText");
         Wait(3);
         Assert.Equal(time, TextOf("countDownText"));

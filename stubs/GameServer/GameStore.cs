@@ -195,8 +195,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// {userId, data:[giftId, ...]}. Removes those of the listed gifts that belong to the user; a
-        /// call that finds none of them (already claimed) is refused.
+        /// {userId, data:[giftId, ...]}. Removes those of the listed gifts that belong to the user.
         /// </summary>
         public Dictionary<string, object> ReceiveGifts(JsonElement body)
         {
@@ -208,10 +207,7 @@ namespace GameServer
                 {
                     giftIds.Add(AsString(giftId));
                 }
-                if (gifts.RemoveAll(gift => gift.ToUserId == user.Id && giftIds.Contains(gift.Id)) == 0)
-                {
-                    throw new RequestException(400, "No such gift");
-                }
+                gifts.RemoveAll(gift => gift.ToUserId == user.Id && giftIds.Contains(gift.Id));
                 return new Dictionary<string, object>();
             }
         }

@@ -39,3 +39,49 @@ namespace UnityEngine.EventSystems
         void OnEndDrag(PointerEventData eventData);
     }
 }
+
+namespace UnityEngine.EventSystems
+{
+    using System.Linq;
+
+    /// <summary>
+    /// The event system's pointer drags: a press on a live drag handler's rectangle begins a drag
+    /// on the first move, each move drags, and the release ends it.
+    /// </summary>
+    internal static class PointerDrags
+    {
+        static MonoBehaviour target;
+        static bool dragging;
+        static Vector2 last;
+
+        internal static void Process()
+        {
+            Vector2 pos = Input.mousePosition;
+            if (Input.GetMouseButtonDown(0))
+            {
+                target = Player.Objects.Where(o => o.activeInHierarchy)
+                    .SelectMany(o => o.components.OfType<MonoBehaviour>())
+                    .LastOrDefault(b => b is IDragHandler && RectTransformUtility.RectangleContainsScreenPoint((RectTransform)b.transform, pos, null));
+                dragging = false;
+            }
+            else if (target != null && Input.GetMouseButton(0) && pos != last)
+            {
+                if (!dragging)
+                {
+                    dragging = true;
+                    (target as IBeginDragHandler)?.OnBeginDrag(new PointerEventData { position = last });
+                }
+                ((IDragHandler)target).OnDrag(new PointerEventData { position = pos, delta = pos - last });
+            }
+            else if (target != null && Input.GetMouseButtonUp(0))
+            {
+                if (dragging)
+                {
+                    (target as IEndDragHandler)?.OnEndDrag(new PointerEventData { position = pos, delta = pos - last });
+                }
+                target = null;
+            }
+            last = pos;
+        }
+    }
+}

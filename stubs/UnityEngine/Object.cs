@@ -494,6 +494,7 @@ namespace UnityEngine
             }
             Vector3 world = position;
             bool was = gameObject.activeInHierarchy;
+            Player.Changed();
             if (parentTransform != null)
             {
                 parentTransform.children.Remove(this);

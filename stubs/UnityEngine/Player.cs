@@ -29,9 +29,20 @@ namespace UnityEngine
             return ++serial;
         }
 
+        static int version;
+        static int runningVersion = -1;
+        static List<MonoBehaviour> running;
+
+        /// <summary>Marks the set of running behaviours as changed.</summary>
+        internal static void Changed()
+        {
+            version++;
+        }
+
         internal static void Register(GameObject go)
         {
             objects.Add(go);
+            Changed();
         }
 
         internal static IEnumerable<GameObject> LiveObjects()
@@ -61,6 +72,7 @@ namespace UnityEngine
             inFrame = true;
             Time.Advance(FrameTime);
             Input.BeginFrame();
+            Guard(EventSystems.PointerDrags.Process);
             List<MonoBehaviour> behaviours = Running();
             foreach (MonoBehaviour b in behaviours)
             {
@@ -79,9 +91,12 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour b in behaviours)
             {
-                foreach (Coroutine c in b.coroutines.ToArray())
+                if (b.coroutines.Count > 0)
                 {
-                    c.Tick(false);
+                    foreach (Coroutine c in b.coroutines.ToArray())
+                    {
+                        c.Tick(false);
+                    }
                 }
             }
             foreach (Action tick in tickers.ToArray())
@@ -90,9 +105,12 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour b in Running())
             {
-                foreach (Coroutine c in b.coroutines.ToArray())
+                if (b.coroutines.Count > 0)
                 {
-                    c.Tick(true);
+                    foreach (Coroutine c in b.coroutines.ToArray())
+                    {
+                        c.Tick(true);
+                    }
                 }
             }
             ProcessDestroys();
@@ -122,6 +140,7 @@ namespace UnityEngine
                 }
             }
             objects.Clear();
+            Changed();
             foreach (Action reset in resets)
             {
                 reset();
@@ -139,6 +158,10 @@ namespace UnityEngine
 
         static List<MonoBehaviour> Running()
         {
+            if (runningVersion == version)
+            {
+                return running;
+            }
             var list = new List<MonoBehaviour>();
             foreach (GameObject go in objects.ToArray())
             {
@@ -154,6 +177,8 @@ namespace UnityEngine
                     }
                 }
             }
+            running = list;
+            runningVersion = version;
             return list;
         }
 
@@ -200,9 +225,18 @@ namespace UnityEngine
         internal static void Send(MonoBehaviour b, string name)
         {
             MethodInfo m = Message(b.GetType(), name);
-            if (m != null)
+            if (m == null)
             {
-                Guard(() => m.Invoke(b, null));
+                return;
+            }
+            try
+            {
+                m.Invoke(b, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                Errors.Add(e.InnerException);
+                Debug.LogError(e.InnerException.ToString());
             }
         }
 
@@ -211,6 +245,7 @@ namespace UnityEngine
             if (c is MonoBehaviour b && !awoken.Contains(b) && !b.destroyed && b.gameObject.activeInHierarchy && !b.gameObject.IsAsset)
             {
                 awoken.Add(b);
+                Changed();
                 Send(b, "Awake");
                 if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy)
                 {
@@ -237,6 +272,7 @@ namespace UnityEngine
 
         internal static void ActiveChanged(GameObject go, bool active)
         {
+            Changed();
             if (go.IsAsset)
             {
                 return;
@@ -309,6 +345,7 @@ namespace UnityEngine
             {
                 return;
             }
+            Changed();
             if (obj is GameObject go)
             {
                 go.transform.SetParent(null, true);

@@ -128,8 +128,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// An animation event of the clip a trigger starts: functionName is called on the animator's
-    /// object when that clip has played time seconds.
+    /// An animation event of the clip a trigger starts (no trigger: the default state's clip, played
+    /// from creation and again after each Play): functionName is called on the animator's object,
+    /// with intParameter if it takes one, when that clip has played time seconds.
     /// </summary>
     [Serializable]
     public class AnimationEvent
@@ -137,19 +138,23 @@ namespace UnityEngine
         public string trigger;
         public float time;
         public string functionName;
+        public int intParameter;
     }
 
     /// <summary>
     /// Every state lasts one second of unscaled time: normalizedTime counts from 0 when the
-    /// animator is created and again after each Play. SetTrigger plays the clip's events given in
-    /// the prefab file (m_Events); a new trigger, or the object going inactive, drops the rest.
+    /// animator is created and again after each Play, which also (re)plays the events without a
+    /// trigger. SetTrigger plays the clip's events given in the prefab file (m_Events); a new
+    /// trigger, or the object going inactive, drops the rest.
     /// </summary>
     public class Animator : Behaviour
     {
         private const float StateLength = 1f;
         private static readonly List<Animator> playing = new List<Animator>();
+        private static readonly List<Animator> all = new List<Animator>();
         private float startTime = Time.unscaledTime;
         private float triggerTime;
+        private int defaultFired;
         [SerializeField] private AnimationEvent[] m_Events = new AnimationEvent[0];
         private readonly List<AnimationEvent> pending = new List<AnimationEvent>();
 
@@ -157,6 +162,12 @@ namespace UnityEngine
         {
             Player.AddTicker(FireEvents);
             Player.AddReset(playing.Clear);
+            Player.AddReset(all.Clear);
+        }
+
+        public Animator()
+        {
+            all.Add(this);
         }
 
         public void SetTrigger(string name)
@@ -172,14 +183,32 @@ namespace UnityEngine
 
         static void FireEvents()
         {
+            foreach (Animator a in all.ToArray())
+            {
+                if (a.destroyed)
+                {
+                    all.Remove(a);
+                    continue;
+                }
+                if (a.gameObject == null || a.gameObject.IsAsset || !a.enabled || !a.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
+                AnimationEvent[] clip = a.m_Events.Where(e => string.IsNullOrEmpty(e.trigger)).OrderBy(e => e.time).ToArray();
+                while (a.defaultFired < clip.Length && clip[a.defaultFired].time <= Time.unscaledTime - a.startTime + 1e-4f && !a.destroyed)
+                {
+                    AnimationEvent e = clip[a.defaultFired++];
+                    Player.Guard(() => a.gameObject.SendMessage(e.functionName, e.intParameter));
+                }
+            }
             foreach (Animator a in playing.ToArray())
             {
                 while (a.pending.Count > 0 && !a.destroyed && a.enabled && a.gameObject.activeInHierarchy
                     && a.pending[0].time <= Time.unscaledTime - a.triggerTime + 1e-4f)
                 {
-                    string function = a.pending[0].functionName;
+                    AnimationEvent e = a.pending[0];
                     a.pending.RemoveAt(0);
-                    Player.Guard(() => a.gameObject.SendMessage(function, null));
+                    Player.Guard(() => a.gameObject.SendMessage(e.functionName, e.intParameter));
                 }
                 if (a.pending.Count == 0 || a.destroyed || !a.enabled || !a.gameObject.activeInHierarchy)
                 {
@@ -192,6 +221,7 @@ namespace UnityEngine
         public void Play(int stateNameHash)
         {
             startTime = Time.unscaledTime;
+            defaultFired = 0;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
