@@ -68,6 +68,12 @@ public class SkillTests : TestGame
             < radius + Mathf.Min(b.GetComponent<CircleCollider2D>().radius, b.IsBigBlock ? 1.314f : 0.73f)).ToList();
     }
 
+    /// <summary>A cleared big block lands five times on the meters (five bursts).</summary>
+    static int Bursts(Block b)
+    {
+        return b.IsBigBlock ? 5 : 1;
+    }
+
     /// <summary>Taps the skill button and lets the skill and its explosions play out.</summary>
     static void Fire()
     {
@@ -85,7 +91,7 @@ public class SkillTests : TestGame
         var area = new[] { new Vector2(-2, 10), new Vector2(2, 13.5f), new Vector2(-1.5f, 17) }.SelectMany(p => Within(p, 1)).Distinct().ToList();
         int score = Info().score, cleared = Cleared();
         Fire();
-        Assert.Equal(area.Count, Cleared() - cleared);
+        Assert.Equal(area.Sum(Bursts), Cleared() - cleared);
         Assert.True(Info().score > score);
     }
 
@@ -93,7 +99,7 @@ public class SkillTests : TestGame
     public void BooClearsARowBand()
     {
         FullMeter(4);
-        int band = Board().Count(b => !b.IsBubble && Mathf.Abs(b.transform.position.y - 13.5f) < 0.75f + b.GetComponent<CircleCollider2D>().radius);
+        int band = Board().Where(b => !b.IsBubble && Mathf.Abs(b.transform.position.y - 13.5f) < 0.75f + b.GetComponent<CircleCollider2D>().radius).Sum(Bursts);
         int score = Info().score, cleared = Cleared();
         Fire();
         Assert.Equal(band, Cleared() - cleared);
@@ -130,10 +136,9 @@ public class SkillTests : TestGame
     public void MummyWrapsTwoOrThreeAreasIntoBigMummies()
     {
         FullMeter(11);
-        int score = Info().score;
+        int score = Info().score, mummies = Board().Count(b => b.IsBigBlock && b.BlockId == 11);
         Fire();
-        int mummies = Board().Count(b => b.IsBigBlock && b.BlockId == 11);
-        Assert.InRange(mummies, 2, 3);
+        Assert.InRange(Board().Count(b => b.IsBigBlock && b.BlockId == 11) - mummies, 2, 3);
         Assert.True(Info().score > score);
     }
 
