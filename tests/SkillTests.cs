@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -68,10 +69,10 @@ public class SkillTests : TestGame
             < radius + Mathf.Min(b.GetComponent<CircleCollider2D>().radius, b.IsBigBlock ? 1.314f : 0.73f)).ToList();
     }
 
-    /// <summary>A cleared big block lands five times on the meters (five bursts).</summary>
-    static int Bursts(Block b)
+    /// <summary>What clearing these adds to the results: a big block bursts five times.</summary>
+    static int Bursts(IEnumerable<Block> blocks)
     {
-        return b.IsBigBlock ? 5 : 1;
+        return blocks.Sum(b => b.IsBigBlock ? 5 : 1);
     }
 
     /// <summary>Taps the skill button and lets the skill and its explosions play out.</summary>
@@ -88,10 +89,10 @@ public class SkillTests : TestGame
     public void AlienClearsItsThreeScanAreas()
     {
         FullMeter(1);
-        var area = new[] { new Vector2(-2, 10), new Vector2(2, 13.5f), new Vector2(-1.5f, 17) }.SelectMany(p => Within(p, 1)).Distinct().ToList();
+        int area = Bursts(new[] { new Vector2(-2, 10), new Vector2(2, 13.5f), new Vector2(-1.5f, 17) }.SelectMany(p => Within(p, 1)).Distinct());
         int score = Info().score, cleared = Cleared();
         Fire();
-        Assert.Equal(area.Sum(Bursts), Cleared() - cleared);
+        Assert.Equal(area, Cleared() - cleared);
         Assert.True(Info().score > score);
     }
 
@@ -99,7 +100,7 @@ public class SkillTests : TestGame
     public void BooClearsARowBand()
     {
         FullMeter(4);
-        int band = Board().Where(b => !b.IsBubble && Mathf.Abs(b.transform.position.y - 13.5f) < 0.75f + b.GetComponent<CircleCollider2D>().radius).Sum(Bursts);
+        int band = Bursts(Board().Where(b => !b.IsBubble && Mathf.Abs(b.transform.position.y - 13.5f) < 0.75f + b.GetComponent<CircleCollider2D>().radius));
         int score = Info().score, cleared = Cleared();
         Fire();
         Assert.Equal(band, Cleared() - cleared);
@@ -126,9 +127,13 @@ public class SkillTests : TestGame
         List<Block> coins = Board().Where(b => b.IsBubble && b.BubbleType == BubbleType.Coin).ToList();
         Assert.Equal(3, coins.Count);
         int score = Info().score, coinCount = Info().coins;
+        Block[] two = Board().Where(b => !b.IsBubble && !b.IsBigBlock).Take(2).ToArray();
+        coins[0].transform.position = new Vector3(0, 22);
+        two[0].transform.position = new Vector3(1, 22);
+        two[1].transform.position = new Vector3(0, 23);
         Drag(coins[0].transform.position);
         Wait(3);
-        Assert.True(Info().coins >= coinCount + 10);
+        Assert.Equal(coinCount + 10, Info().coins);
         Assert.True(Info().score > score);
     }
 
@@ -146,10 +151,10 @@ public class SkillTests : TestGame
     public void DolleysThreeGhostsClearAroundThem()
     {
         FullMeter(7);
-        var area = new[] { new Vector2(-2, 10), new Vector2(2, 13.5f), new Vector2(-1.5f, 17) }.SelectMany(p => Within(p, 3)).Distinct().ToList();
+        int area = Bursts(new[] { new Vector2(-2, 10), new Vector2(2, 13.5f), new Vector2(-1.5f, 17) }.SelectMany(p => Within(p, 3)).Distinct());
         int score = Info().score, cleared = Cleared();
         Fire();
-        Assert.True(Cleared() - cleared >= area.Count);
+        Assert.True(Cleared() - cleared >= area);
         Assert.True(Info().isFever);
         Wait(12);
         Assert.True(Info().score > score);
@@ -160,13 +165,13 @@ public class SkillTests : TestGame
     {
         FullMeter(1);
         var before = new Dictionary<int, int>(Info().characters);
-        var onBoard = Board().GroupBy(b => b.BlockId).ToDictionary(g => g.Key, g => g.Count());
+        var kinds = Board().GroupBy(b => b.BlockId).ToDictionary(g => g.Key, g => Bursts(g));
         int score = Info().score;
         Wait(75);
-        var gained = Info().characters.Where(p => p.Value > before.GetValueOrDefault(p.Key)).ToList();
-        Assert.Single(gained);
-        Assert.True(gained[0].Value - before.GetValueOrDefault(gained[0].Key) >= onBoard[gained[0].Key]);
-        Assert.True(Info().score > score);
+        int picked = int.Parse(Named("microcosm_2").GetComponent<Image>().sprite.name.Substring(5));
+        int cleared = kinds.GetValueOrDefault(picked);
+        Assert.All(Info().characters, p => Assert.Equal(p.Key == picked ? cleared : 0, p.Value - before.GetValueOrDefault(p.Key)));
+        Assert.Equal(cleared > 0, Info().score > score);
         Assert.NotNull(Find<GameFinishDialog>());
         NoErrors();
     }
