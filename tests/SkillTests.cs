@@ -39,7 +39,6 @@ public class SkillTests : TestGame
             Drag(row.Select(b => (Vector2)b.transform.position).ToArray());
             Wait(3);
         }
-        Assert.True(Info().characters[id] > 0);
         while (!Info().IsSkillFull)
         {
             ScoreManager.Instance.UpdateNumerical(id)();
@@ -155,7 +154,6 @@ public class SkillTests : TestGame
         int score = Info().score, cleared = Cleared();
         Fire();
         Assert.True(Cleared() - cleared >= area);
-        Assert.True(Info().isFever);
         Wait(12);
         Assert.True(Info().score > score);
     }

@@ -190,7 +190,7 @@ namespace UnityEngine
                     all.Remove(a);
                     continue;
                 }
-                if (a.gameObject == null || a.gameObject.IsAsset || !a.enabled || !a.gameObject.activeInHierarchy)
+                if (a.m_Events.Length == 0 || a.gameObject == null || a.gameObject.IsAsset || !a.enabled || !a.gameObject.activeInHierarchy)
                 {
                     continue;
                 }
