@@ -44,7 +44,7 @@ public class NetworkTests : TestGame, IDisposable
         LogIn(PlayerA, "Ann");
         FreshSingletons();
         UserInfo user = LoginHelper.GetLoginUserInfo();
-        Assert.Equal(new[] { "1", "Ann One", "https://graph.facebook.com/" + PlayerA + "/picture?type=large" }, new[] { user.Id, user.Name, user.Picture });
+        Assert.Equal(new[] { "1", "Ann One", server.Url + "avatar/1" }, new[] { user.Id, user.Name, user.Picture });
         NoErrors();
     }
 

@@ -27,6 +27,7 @@ namespace GameServer
         {
             Url = "http://127.0.0.1:" + port + "/";
             listener.Prefixes.Add(Url);
+            store.AvatarBase = Url + "avatar/";
         }
 
         public string Url { get; private set; }
@@ -82,6 +83,13 @@ namespace GameServer
             try
             {
                 string route = context.Request.Url.AbsolutePath.Trim('/');
+                if (route.StartsWith("avatar/"))
+                {
+                    // Every user's picture is the same blank image.
+                    context.Response.ContentType = "image/png";
+                    context.Response.Close();
+                    return;
+                }
                 string body;
                 using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
                 {

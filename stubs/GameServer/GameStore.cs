@@ -19,10 +19,14 @@ namespace GameServer
         private readonly Dictionary<string, User> usersByUniqId = new Dictionary<string, User>();
         private readonly List<Gift> gifts = new List<Gift>();
         private int nextUserId = 1;
+
+        /// <summary>Where this server serves its users' pictures; a player's picture is kept here, not at the sign-in service.</summary>
+        public string AvatarBase = "";
         private int nextGiftId = 1;
 
         /// <summary>
-        /// {authType, uniqId, firstName, lastName, profileUrl, email} (guests send only authType).
+        /// {authType, uniqId, firstName, lastName, profileUrl, email} (guests send only authType); the
+        /// picture answered is this server's copy.
         /// The same authType and uniqId always give the same user; each guest login makes a new one.
         /// </summary>
         public Dictionary<string, object> Login(JsonElement body)
@@ -51,7 +55,7 @@ namespace GameServer
                 {
                     string name = ((ReadString(body, "firstName") ?? "") + " " + (ReadString(body, "lastName") ?? "")).Trim();
                     user.Name = name.Length > 0 ? name : uniqId;
-                    user.ProfileUrl = ReadString(body, "profileUrl") ?? "";
+                    user.ProfileUrl = AvatarBase + user.Id;
                 }
 
                 return new Dictionary<string, object>
