@@ -32,6 +32,13 @@ public abstract class TestGame : IDisposable
     {
         Player.Reset();
         Time.timeScale = 1;
+        try
+        {
+            Directory.Delete(DataPath, true);
+        }
+        catch (IOException)
+        {
+        }
     }
 
     /// <summary>Drops every singleton, as a new start of the program would.</summary>
