@@ -76,6 +76,8 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
 
         CharacterCollection.Instance.CharacterSkillUpgradedEvent.AddListener(SingleRefresh);
         CharacterCollection.Instance.NewCharacterCollectedEvent.AddListener(AddNewCharacter);
+        upBtn.onClick.AddListener(OnUpPageClick);
+        downBtn.onClick.AddListener(OnDownPageClick);
     }
 
     private void OnDestroy()
