@@ -1404,7 +1404,6 @@ public class GameBoard : MonoBehaviour
             {
                 SelectPossibleLine(possibleHint);
             }
-            return;
         }
         connectingBlocks.Clear();
         possibleBlocks.Clear();
