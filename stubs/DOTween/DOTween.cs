@@ -76,8 +76,7 @@ namespace DG.Tweening
                 }
                 catch (Exception e)
                 {
-                    Player.Errors.Add(e);
-                    Debug.LogError("DOTween: tween stopped by an exception: " + e);
+                    Player.Report(e, "DOTween: tween stopped by an exception: ");
                     t.MarkKilled();
                 }
                 if (t.active && t.isComplete && t.autoKill)
@@ -142,8 +141,7 @@ namespace DG.Tweening
             }
             catch (Exception e)
             {
-                Player.Errors.Add(e);
-                Debug.LogError("DOTween: callback error: " + e);
+                Player.Report(e, "DOTween: callback error: ");
             }
         }
     }

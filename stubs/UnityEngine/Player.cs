@@ -199,9 +199,15 @@ namespace UnityEngine
                 {
                     e = e.InnerException;
                 }
-                Errors.Add(e);
-                Debug.LogError(e.ToString());
+                Report(e);
             }
+        }
+
+        /// <summary>Keeps an exception thrown by game code and logs it, as Unity's console would.</summary>
+        internal static void Report(Exception e, string context = "")
+        {
+            Errors.Add(e);
+            Debug.LogError(context + e);
         }
 
         static MethodInfo Message(Type type, string name)
@@ -235,8 +241,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Errors.Add(e.InnerException);
-                Debug.LogError(e.InnerException.ToString());
+                Report(e.InnerException);
             }
         }
 
@@ -561,8 +566,7 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
-                    Player.Errors.Add(e);
-                    Debug.LogError(e.ToString());
+                    Player.Report(e);
                     Stop();
                     return;
                 }
