@@ -14,7 +14,7 @@ public static class Scenes
         SceneManager.Register("Game", "Scenes/Game/GameController", "Scenes/Game/GameBoard", "Scenes/Game/LineDrawer", "Scenes/Game/TsumGroup",
             "Scenes/Game/FeverGroup", "Scenes/Game/FeverEffectController", "Scenes/Game/GameFinalReward", "Scenes/Game/ExplodeEffects",
             "Scenes/Game/ConnectionText", "Scenes/Game/CoinsText", "Scenes/Game/FeverBounsText", "Scenes/Game/SoundManager",
-            "Prefabs/TsumAssetManager", "ReduceEnergyAnim");
+            "Prefabs/TsumAssetManager", "ReduceEnergyAnim", "Prefabs/PaymentController");
         SceneManager.Register("Guide", "Scenes/Guide/GuideController", "Scenes/Guide/GuideGameBoard", "Scenes/Guide/GuideCanvas", "Scenes/Game/LineDrawer",
             "Scenes/Game/TsumGroup", "Scenes/Game/FeverGroup", "Scenes/Game/FeverEffectController", "Scenes/Game/ExplodeEffects",
             "Scenes/Game/ConnectionText", "Scenes/Game/CoinsText", "Scenes/Game/FeverBounsText", "Scenes/Game/SoundManager", "Prefabs/TsumAssetManager");

@@ -77,6 +77,7 @@ public class Character
             CollectedTsumCount = 0;
             KVStorage.SetInt(GetLevelKey(ID), Level);
             KVStorage.SetInt(GetTsumKey(ID), CollectedTsumCount);
+            KVStorage.Flush();
         }
     }
 
@@ -306,5 +307,6 @@ public class Character
         }
         KVStorage.SetInt(GetSkillLevelKey(ID), SkillLevel);
         KVStorage.SetInt(GetBoxKey(ID), CollectedBoxCount);
+        KVStorage.Flush();
     }
 }

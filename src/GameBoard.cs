@@ -50,8 +50,8 @@ public class GameBoard : MonoBehaviour
     private int currentKeyCount = 0;
 
     /// <summary>
-    /// Weight table for the first three games, one row per game. Each row has 5 weights, so
-    /// characters must hold at least 5 entries while totalGameNum is below 3.
+    /// Weight table for the first three games, one row per game. Each row has 5 weights; with
+    /// fewer characters on the board only the first characters.Count of them are drawn from.
     /// </summary>
     private float[,] arr = new float[3, 5] {
        { 1,1,1,1,0.3f},
@@ -1425,7 +1425,7 @@ public class GameBoard : MonoBehaviour
         float totalPro = 0;
         // Weighted pick over one row. Row 0 sums to 4.3, so index 4 (weight 0.3) is chosen about
         // 7% of the time and the others about 23% each.
-        int length = arr.GetLength(1);
+        int length = Mathf.Min(arr.GetLength(1), characters.Count);
         for (int i = 0; i < length; i++)
         {
             totalPro += arr[index, i];

@@ -83,6 +83,7 @@ public class GuideController : MonoBehaviour
         // Marks the guide as finished; this step is written on every game over, whether from the
         // timer or the GuideGameOver event.
         KVStorage.SetInt("Guide_step",4);
+        KVStorage.Flush();
     }
     void OnDestroy()
     {

@@ -797,6 +797,7 @@ public class GuideGameBoard : MonoBehaviour
             guidePanel.HideHand();
             guideStep += 1;
             KVStorage.SetInt("Guide_step", guideStep);
+            KVStorage.Flush();
             guidePanel.ShowWithContext(3, guideSprite[2], "Your MyPet is Alien, so clear Alien to charge it up. Once it glows yellow, tap it!", "MyPet Skill", false);
             int count1 = 10;
             int isGenBubble2 = isGenBubble && !isBubbleExplode ? 1 : 0;

@@ -248,6 +248,7 @@ public class LevelTicketDialog : Dialog<LevelTicketDialogContext>
             TicketManager.Instance.UseCharacterLevelTicket(1);
             // Each level ticket adds 3000 collected tsums.
             dialogContext.Character.CollectTsum(3000);
+            KVStorage.Flush();
             LoadLevelData();
             GameEvents.UpGradeLevel?.Invoke(dialogContext.Character,true);
             GameEvents.UpGradeLevelTsumCell?.Invoke();

@@ -19,6 +19,7 @@ public class MainController : BaseController
             if (KVStorage.GetInt("Guide_step") == 4)
             {
                 KVStorage.SetInt("Guide_step", 5);
+                KVStorage.Flush();
                 DialogUtil.ShowDialog("GuideGiftDialog");
             }
         }, this);

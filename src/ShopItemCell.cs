@@ -24,6 +24,7 @@ public class ShopItemCell : MonoBehaviour
     {
         buyBtn.PlayClickAnimation(() =>
         {
+            UserBehavior.Instance.GemStoreBuy(skuItem.Sku);
             MonoSingleton<PaymentController>.Instance.PurchaseCoins(skuItem.Sku);
         });
     }

@@ -159,6 +159,7 @@ public class CollectionTests : TestGame
         Click("okBtn");
         Click("skillAddBtn");
         Click("useTicketBtn");
+        Restart();
 
         Character character = Collection.CurrentCharacter;
         Assert.Equal(6, character.Level);
@@ -179,6 +180,7 @@ public class CollectionTests : TestGame
 
         Click("unlockBtn");
         Click("okBtn");
+        Restart();
 
         Assert.Equal(10, Collection.CurrentCharacter.Level);
         Assert.Equal(0, Collection.CurrentCharacter.CollectedTsumCount);

@@ -156,13 +156,16 @@ public class RoundTests : TestGame
     }
 
     [Fact]
-    public void TheTimeItemLengthensTheRound()
+    public void TheTimeItemLengthensTheRoundAndTheKindItemLeavesFourKinds()
     {
-        OpenPlayDialog(1000);
+        OpenPlayDialog(2800);
         Click("TimeItem");
+        Click("ReduceItem");
         Click("startBtn");
         Wait(3);
         Assert.Equal(0, AccountRecord.Instance.Coins);
+        Assert.Equal(45, Board().Count);
+        Assert.Equal(4, Board().Where(b => b.BlockId > 0).Select(b => b.BlockId).Distinct().Count());
         Assert.Equal(63, AfterTick());
         NoErrors();
     }

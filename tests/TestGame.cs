@@ -41,6 +41,13 @@ public abstract class TestGame : IDisposable
         }
     }
 
+    /// <summary>A new start of the program on what was written to disk: values never flushed are gone.</summary>
+    protected void Restart()
+    {
+        Application.persistentDataPath = Path.Combine(Application.persistentDataPath, ".");
+        FreshSingletons();
+    }
+
     /// <summary>Drops every singleton, as a new start of the program would.</summary>
     protected static void FreshSingletons()
     {

@@ -80,6 +80,7 @@ namespace GameServer
         {
             int status = 200;
             string answer;
+            context.Response.KeepAlive = false;
             try
             {
                 string route = context.Request.Url.AbsolutePath.Trim('/');
