@@ -74,6 +74,10 @@ public class GuideController : MonoBehaviour
 
     void GameOver()
     {
+        if (countDown != null)
+        {
+            StopCoroutine(countDown);
+        }
         GameEvents.GameOver.Invoke();
         var scoreInfo = ScoreManager.Instance.GetScoreInfo();
         // Counts this round as the next play, since the account total is not yet increased.
