@@ -14,6 +14,7 @@ public class GuidePanel : MonoBehaviour
     [SerializeField] private Button skillBtn;
 
     private GuideHandSwipe guideHand;
+    private int shownStep;
 
     private void Awake()
     {
@@ -48,6 +49,7 @@ public class GuidePanel : MonoBehaviour
 
         if (guideSprite != null)
         {
+            guideImg.gameObject.SetActive(true);
             guideImg.sprite = guideSprite;
             guideImg.SetNativeSize();
         }
@@ -58,11 +60,16 @@ public class GuidePanel : MonoBehaviour
 
 
         msgText.text = text;
+        shownStep = step;
 
         if (step == 0)
         {
             Timer.Schedule(1f, () =>
             {
+                if (shownStep != 0)
+                {
+                    return;
+                }
                 HideHand();
                 guideHand = Instantiate(guideHandPrefab, container);
                 guideHand.transform.position = new Vector3(-1.5f, -5, 10);
@@ -80,6 +87,10 @@ public class GuidePanel : MonoBehaviour
         {
             Timer.Schedule(1f, () =>
             {
+                if (shownStep != 1)
+                {
+                    return;
+                }
                 HideHand();
                 guideHand = Instantiate(guideHandPrefab, container);
                 guideHand.transform.position = new Vector3(-4, -5, 10);
