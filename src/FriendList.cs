@@ -158,6 +158,7 @@ public class FriendList : MonoBehaviour
     int maxRowIndex;
     bool isCellsLoaded;
     FriendItem myItem;
+    PlayWithFriendsBtn playWithFriendsItem;
 
     private void Start()
     {
@@ -238,7 +239,7 @@ public class FriendList : MonoBehaviour
 
     void OnLogout()
     {   
-        models.Clear();
+        models = new List<FriendItem>();
         SetData(true);
     }
 
@@ -304,7 +305,7 @@ public class FriendList : MonoBehaviour
         //回收不需要显示的cell
         for (int i = minCellIndex; i < start && i < maxCellIndex; i++) RecycleCell(i);
         // Recycles cells after the new end that were shown before.
-        for (int i = end; i >= minCellIndex && i < maxCellIndex; i++) RecycleCell(i);
+        for (int i = Mathf.Max(end, minCellIndex); i < maxCellIndex; i++) RecycleCell(i);
 
         //滚动容器就是只负责创建和回收Container，有Element的Container只负责更新内容
         for (int i = start; i < this.cellContainers.Count && i < end; i++)
@@ -378,13 +379,13 @@ public class FriendList : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call adds another instance when logged out, and SetData calls it on every refresh.
+    /// Adds one instance when logged out; SetData calls it on every refresh.
     /// </summary>
     void AddPlayWithFriendsItem()
     {
-        if (!LoginHelper.IsLoggedIn())
+        if (!LoginHelper.IsLoggedIn() && playWithFriendsItem == null)
         {
-            Instantiate(playWithFriendsPrefab, scrollContent);
+            playWithFriendsItem = Instantiate(playWithFriendsPrefab, scrollContent);
         }
     }
     #region cellcontainer 复用

@@ -217,6 +217,44 @@ public class NetworkTests : TestGame, IDisposable
         WaitFor(() => Rows()[0] == "Bea One 500");
     }
 
+    /// <summary>
+    /// The ranking of 40 friends answers only after a logout: the logout shows the player's own row,
+    /// the late answer adds no second login button, and scrolling far down and back reuses the rows.
+    /// </summary>
+    [Fact]
+    public void ALateLongRankingSurvivesALogoutAndScrollsBack()
+    {
+        LogIn(PlayerA, "Ann");
+        string url = "http://127.0.0.1:" + FreePort() + "/";
+        var ranking = new HttpListener();
+        ranking.Prefixes.Add(url);
+        ranking.Start();
+        Environment.SetEnvironmentVariable(HttpClientBuilder.BaseUrlEnvironmentVariable, url);
+        Click("leaderBoardBtn");
+        Click("settingBtn");
+        Click("logoutBtn");
+        Assert.Equal(new[] { "You 0" }, Rows());
+        NoErrors();
+
+        string lists = string.Join(",", Enumerable.Range(1, 40).Select(i => "{\"userId\":\"" + (100 + i) + "\",\"userName\":\"F" + i + "\",\"score\":" + i + "}"));
+        byte[] body = System.Text.Encoding.UTF8.GetBytes("{\"code\":0,\"data\":{\"lists\":[" + lists + "]}}");
+        HttpListenerResponse answer = ranking.GetContext().Response;
+        answer.OutputStream.Write(body, 0, body.Length);
+        answer.Close();
+        WaitFor(() => Rows().Length > 1);
+        ranking.Close();
+        Assert.Equal(11, Rows().Length);
+        Assert.Single(Player.Objects, o => o.name == "playWithFriendsBtn");
+        var scroll = Named("scrollRect").GetComponent<UnityEngine.UI.ScrollRect>();
+        scroll.content.anchoredPosition = new Vector2(0, 3000);
+        scroll.onValueChanged.Invoke(Vector2.zero);
+        scroll.content.anchoredPosition = Vector2.zero;
+        scroll.onValueChanged.Invoke(Vector2.zero);
+        Assert.Equal(11, Rows().Length);
+        Assert.Contains("F40 40", Rows());
+        NoErrors();
+    }
+
     /// <summary>Starts the game as that player and logs in from Settings; the friends upload ends it.</summary>
     void LogIn(string facebookId, string firstName)
     {
