@@ -7,7 +7,8 @@ public class FriendListDialog : Dialog
     public override void Show()
     {
         base.Show();
-        // The listener is added on each Show and never removed.
+        // Removing before adding keeps one listener however often Show runs.
+        backBtn.onClick.RemoveListener(OnBackClick);
         backBtn.onClick.AddListener(OnBackClick);
     }
 

@@ -6,7 +6,6 @@ public class LoginHelper
 {
     public static bool isUploadUser = false;
     public static List<JSONNode> UploadUserIDs = new List<JSONNode>();
-    public static string SpecifyUserId = UserGame;
 
     public static string UserLife = "142351";
     public static string UserMan = "166346";
@@ -15,6 +14,7 @@ public class LoginHelper
     public static string UserSpoof = "167723";
     public static string UserSport = "141850";
     public static string UserGame = "173007";
+    public static string SpecifyUserId = UserGame;
 
     public const string PREF_KEY = "UserAuth";
 

@@ -68,8 +68,9 @@ public class SimpleCache
 
     public static string GetCacheFileName(string key)
     {
-        // Base64 of the UTF-8 key, so the same key always maps to the same file name.
-        return Convert.ToBase64String((Encoding.UTF8.GetBytes(key)));
+        // Base64 of the UTF-8 key, so the same key always maps to the same file name; '/' becomes
+        // '_' so the name stays inside the cache folder.
+        return Convert.ToBase64String((Encoding.UTF8.GetBytes(key))).Replace('/', '_');
     }
 
     /// <summary>
