@@ -95,7 +95,7 @@ public class RateUsDialog : Dialog
     {
         number = 5;
         PlayedAnim();
-        // Only five stars switches to the five-star panel; lower ratings never touch these panels.
+        // Only five stars switches to the five-star panel; PlayedAnim switches lower ratings back.
         fivePanel.SetActive(true);
         fourPanel.SetActive(false);
         lastNumber = 5;
@@ -124,6 +124,8 @@ public class RateUsDialog : Dialog
             anim = true;
         }
 
+        fivePanel.SetActive(number == 5);
+        fourPanel.SetActive(number < 5);
 
         for (int i = 0; i < number; i++)
         {

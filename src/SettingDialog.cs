@@ -61,6 +61,8 @@ public class SettingDialog : Dialog {
         }
         // On and off sprites may differ in size.
         soundImg.SetNativeSize();
+        musicImg.sprite = CPlayerPrefs.GetBool("is_quiet_music") ? musicOff : musicOn;
+        musicImg.SetNativeSize();
     }
 
     void ChangeSound()

@@ -272,12 +272,11 @@ public class TicketManager
         // GiftId is the current Unix timestamp plus num, turned into a string. For example, a
         // timestamp of 1000 and num 2 give "1002". Two calls that read the same timestamp with the
         // same num produce the same GiftId, so callers sending several gifts at once pass a
-        // different num for each one. This gift leaves the sender fields null, while the other
-        // Send methods fill them in.
+        // different num for each one.
         GameEvents.ReceiveTicket.Invoke(new GiftItem
         {
-            UserId = null,
-            UserName = null,
+            UserId = "1234",
+            UserName = "System",
             UserPic = null,
             GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + num).ToString(),
             GiftType = (int)GiftType.LevelTicket,
