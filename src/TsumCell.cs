@@ -41,8 +41,7 @@ public class TsumCell : MonoBehaviour
         if (character == null)
         {
             frameBg.gameObject.SetActive(false);
-            // With an early return, character stays as it was, so Refresh and TryRefresh on this
-            // cell use the old value, or a null one.
+            this.character = null;
             return;
         }
 
@@ -132,6 +131,10 @@ public class TsumCell : MonoBehaviour
     /// </summary>
     public void Refresh()
     {
+        if (character == null)
+        {
+            return;
+        }
         SetTsumInfo(character.IsCollected);
         if (character.ID == CharacterCollection.Instance.CurrentCharacter.ID)
         {
@@ -144,7 +147,7 @@ public class TsumCell : MonoBehaviour
     /// </summary>
     public bool TryRefresh(int characterID)
     {
-        if (character.ID == characterID)
+        if (character != null && character.ID == characterID)
         {
             Refresh();
 
