@@ -71,7 +71,8 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
 
         if (content.childCount > 0)
         {
-            content.anchoredPosition = new Vector2 (-(content.GetChild(0).GetComponent<RectTransform>().sizeDelta.x * page), content.anchoredPosition.y);
+            content.anchoredPosition = new Vector2 (-((content.GetChild(0).GetComponent<RectTransform>().sizeDelta.x + layoutGroup.spacing) * page), content.anchoredPosition.y);
+            x = content.anchoredPosition.x;
         }
 
         CharacterCollection.Instance.CharacterSkillUpgradedEvent.AddListener(SingleRefresh);
@@ -152,10 +153,10 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
             LoadCharacterData();
             int lastCharactersCount = CharacterCollection.Instance.CollectedCharacters.Count;
             int index = ((lastCharactersCount / pageItemCount) + ((lastCharactersCount % pageItemCount) > 0 ? 1 : 0)) - 1;
-            if (CustomUtil.InBetween(index, 0, TsumCellFrames.Count))
+            for (int i = index; CustomUtil.InBetween(i, 0, TsumCellFrames.Count); i++)
             {
-                SetFrameData(TsumCellFrames[index], index);
-                TsumCellFrames[index].Refresh();
+                SetFrameData(TsumCellFrames[i], i);
+                TsumCellFrames[i].Refresh();
             }
         }
     }
@@ -166,6 +167,7 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         if (tsumCellPool.Count > 0)
         {
             newtsumCell = tsumCellPool.Dequeue();
+            newtsumCell.transform.SetParent(parent, false);
         }
         else
         {
@@ -256,6 +258,7 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
 
     private void Update()
     {
+#if UNITY_EDITOR
         if (Input.GetKeyDown(KeyCode.Space))
         {
             CharacterCollection.Instance.CollectTsums((new Dictionary<int, int>
@@ -264,6 +267,7 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
             }));
             SingleRefresh(new Character(4));
         }
+#endif
     }
         
     #region 位置器為
