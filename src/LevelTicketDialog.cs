@@ -105,6 +105,14 @@ public class LevelTicketDialog : Dialog<LevelTicketDialogContext>
         nameText.text = dialogContext.Character.Name;
 
         RegisterClickEvent();
+        if (dialogContext.Type == 0)
+        {
+            LoadLevelData();
+        }
+        else
+        {
+            LoadSkillData();
+        }
         // The max checks come before the ticket-count checks, so a capped character shows the max
         // panel even when tickets remain.
         if (dialogContext.Type == 0 && dialogContext.Character.IsCharacterLevelCap)
