@@ -70,6 +70,7 @@ public class TsumInfoGroup : MonoBehaviour {
         // its onCompleted never runs.
         if (tweener == null || !tweener.IsPlaying())
         {
+            tweener?.Kill();
             tweener = tsumImg.transform.DOPunchScale(Vector2.one * 0.3f, 0.3f, 20)
             .SetEase(Ease.OutBack)
             .OnComplete(() =>
