@@ -35,7 +35,7 @@ public class CollectTsumLevelGroup : MonoBehaviour
 
             if (isFirst)
             {
-                // The first level seen is kept so later updates can tell a level-up happened.
+                // The level seen is kept so later updates can tell a level-up happened.
                 startLevel = info.character.Level;
                 levelPro.anchoredPosition = new Vector2(levelPro.sizeDelta.x * (info.character.LevelProgress / 100f), levelPro.anchoredPosition.y);
             }
@@ -46,6 +46,7 @@ public class CollectTsumLevelGroup : MonoBehaviour
                     // On a level change the bar snaps back to 0 first, so it animates forward from
                     // empty instead of backward from the old fill.
                     levelPro.anchoredPosition = new Vector2(0, levelPro.anchoredPosition.y);
+                    startLevel = info.character.Level;
                 }
 
                 levelPro.DOAnchorPosX(levelPro.sizeDelta.x * (info.character.LevelProgress / 100f), 0.3f);
