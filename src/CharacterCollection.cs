@@ -182,15 +182,14 @@ public class CharacterCollection
             }
         }
         // Slot 0 is the current character; each other color puts one random id in the next slot.
-        // If the current character has none of the colors, five groups fill slots 1 to 5 and
-        // overflow the array.
+        // If the current character has none of the colors, the first four groups fill slots 1 to 4.
         int[] fixedIDs = new int[5];
         int count = 0;
         foreach (var item in tagCharacters.Values)
         {
             if(item == currentCharacterColorIDs)
                 fixedIDs[0] = CurrentCharacter.ID;
-            else
+            else if(count < fixedIDs.Length - 1)
                 fixedIDs[++count] = CustomUtil.RandomValue<int>(item);
         }
 
