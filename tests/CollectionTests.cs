@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -78,10 +79,17 @@ public class CollectionTests : TestGame
     public void SelectingAnOwnedCharacterMakesItCurrent()
     {
         Collection.OpenBox(1);
+        Collection.OpenBox(4);
         Collection.OpenBox(9);
         OpenCollection();
 
         Click("selectBtn");
+        DOTween.KillAll();
+        Click("selectBtn");
+        Click("selectBtn");
+        Assert.Equal(1, DOTween.KillAll());
+        Key(KeyCode.Space);
+        Assert.Equal(0, Collection.GetCollectedCharacter(4).CollectedTsumCount);
         Click("backBtn");
 
         Assert.Equal(9, Collection.CurrentCharacter.ID);
@@ -89,6 +97,32 @@ public class CollectionTests : TestGame
         FreshSingletons();
         Assert.Equal(9, CharacterCollection.Instance.CurrentCharacter.ID);
         Assert.True(ScoreManager.Instance.IsTsumBlock(9));
+        NoErrors();
+    }
+
+    [Fact]
+    public void CollectionOpenedOnTheSecondPageTurnsCollectsAndLevelsUp()
+    {
+        for (int id = 1; id <= 7; id++)
+        {
+            Collection.OpenBox(id);
+        }
+        Collection.SetCurrentCharacter(7);
+        TicketManager.Instance.GetCharacterLevelTicket(1);
+        OpenCollection();
+
+        Click("upBtn");
+        Assert.Equal(-1480, Named("content").GetComponent<RectTransform>().anchoredPosition.x);
+        Assert.Equal(new[] { "dot", "dot", "dotSelected" }, Player.Objects.Where(o => o.name == "dot(Clone)").Select(o => SpriteOf(o.transform)));
+
+        Collection.OpenBox(13);
+        Transform lastPage = Named("content").transform.GetChild(2);
+        Assert.Equal(new[] { "tsum_12_shape", "tsum_14_shape", "tsum_15_shape" },
+            lastPage.Cast<Transform>().Where(cell => Child(cell, "frameBg").gameObject.activeInHierarchy).Select(cell => SpriteOf(Child(cell, "tsumImg"))));
+
+        Click("levelAddBtn");
+        Assert.Equal("1/10", TextOf("levelCount"));
+        Click("useTicketBtn");
         NoErrors();
     }
 
