@@ -182,9 +182,9 @@ public class GameBoard : MonoBehaviour
 
     private void OnBlockFlyEvent(BlockFlyInfo blockFlyInfo)
     {
-        // Both conditions must hold to return early; a null info while the game runs still reaches
-        // ShowFloatingTsum.
-        if (blockFlyInfo == null && isGameOver) return;
+        // A null info has nothing to fly. Flies after game over still run, because the final
+        // rewards count their cleared blocks through onComplete.
+        if (blockFlyInfo == null) return;
         ShowFloatingTsum(blockFlyInfo);
     }
 
@@ -1103,7 +1103,7 @@ public class GameBoard : MonoBehaviour
         //随机排序
         validBlockIndexs.Shuffle();
 
-        for (int i = 0; i < count; i++)
+        for (int i = 0; i < count && i < validBlockIndexs.Count; i++)
         {
             var block = blocks[validBlockIndexs[i]];
             connectingBlocks.Add(block);
@@ -1227,6 +1227,7 @@ public class GameBoard : MonoBehaviour
                 block1.SkillReset();
                 block1.ShowGenMummyEffect(list, () =>
                 {
+                    this.blocks.Remove(block1);
                     SetBlockContent(block1, tsumSkillContext.blockId, true, block1.transform.position, BubbleType.Normal, true);
                     block1.UpdateGenMummySprite(tsumSkillContext);
                 });
