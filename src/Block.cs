@@ -303,9 +303,9 @@ public class Block : MonoBehaviour {
                         bfi = blockFlyInfos[i];
                     }
                     DoExplode(fireworksData, i == count - 1, bfi);
-                    // animCount is a local copy, so these increments reach the next piece only
-                    // through the argument passed on below.
-                    animCount++;
+                    // Each burst steps the count its next burst sees; the next piece gets the
+                    // total through the argument passed on below.
+                    fireworksData.animCount = ++animCount;
                 }
                 DOTween.Sequence().Append(spriteRenderer.DOFade(0, GetExplodeInterval())).OnComplete(() => {
                     if (completion != null) {
@@ -328,12 +328,11 @@ public class Block : MonoBehaviour {
                         bfi = blockFlyInfos[i];
                     }
                     var isEnd = i == count - 1;
-                    // Inside the tween callback, animCount++ runs only after the next-piece call
-                    // has already captured this value, so this increment never reaches the next
-                    // piece.
+                    // Each burst steps the count its next burst sees; the next-piece callback
+                    // below runs after all of them.
                     tween.AppendCallback(() => {
                         DoExplode(fireworksData, isEnd, bfi);
-                        animCount++;
+                        fireworksData.animCount = ++animCount;
                     });
                     if (!isEnd) {
                         tween.AppendInterval(GetExplodeInterval());
@@ -475,6 +474,7 @@ public class Block : MonoBehaviour {
         spriteRenderer.transform.DOKill();
         spriteRenderer.transform.localScale = Vector3.one;
         spriteRenderer.color = Color.white;
+        blockFlyInfos = null;
         gameObject.SetActive(true);
     }
 
