@@ -80,7 +80,7 @@ public class FeverBounsText : MonoBehaviour
         AppendInterval(duration).
         Join(numberText.rectTransform.DOAnchorPosY(numberText.rectTransform.anchoredPosition.y + 300, duration)).
         Join(numberText.rectTransform.DOScale(0.4f, duration)).
-        Join(tagText.rectTransform.DOAnchorPosY(numberText.rectTransform.anchoredPosition.y + 300, duration)).
+        Join(tagText.rectTransform.DOAnchorPosY(tagText.rectTransform.anchoredPosition.y + 300, duration)).
         Join(tagText.rectTransform.DOScale(0.4f, duration)).
         Join(canvasGroup.DOFade(0, duration))
         .OnComplete(() =>

@@ -42,8 +42,8 @@ public class FeverGroup : MonoBehaviour
     {
         rect = feverProgressImg.rectTransform;
         progressBornSprite = feverProgressImg.sprite;
-        UpdatePorgressFillAmount(progress);
         totalProgress = GameData.ferverTriggerCount;
+        UpdatePorgressFillAmount(progress);
         Reset();
         GameEvents.GameOver.AddListener(GameOver);
         ScoreManager.UpdateFeverProgressEvent.AddListener(UpdateFeverProgressEvent);

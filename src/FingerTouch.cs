@@ -64,7 +64,10 @@ public class FingerTouch : MonoBehaviour
             return;
         }
 
-        HandleMouse();
+        if (Input.touchCount == 0)
+        {
+            HandleMouse();
+        }
         HandleTouch();
     }
 
