@@ -177,7 +177,25 @@ public class RoundTests : TestGame
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
         Assert.Equal(AccountRecord.InitEnergy - 1, AccountRecord.Instance.Energy);
         Assert.Equal(45, Board().Count);
+        Assert.False(float.IsNaN(Named("feverProgressImg").GetComponent<RectTransform>().anchoredPosition.x));
         Assert.Equal(58, AfterTick());
+        NoErrors();
+    }
+
+    [Fact]
+    public void AHintSearchThatFindsNoGroupLeavesTheNextChainFree()
+    {
+        StartRound();
+        Drag(new Vector2(0, 40));
+        List<Block> board = Board();
+        for (int i = 0; i < board.Count; i++)
+        {
+            board[i].transform.position = new Vector3(3.5f * (i % 9) - 14, 30 + 3.5f * (i / 9));
+        }
+        Wait(4);
+        DragOver(Row(3));
+        Wait(3);
+        Assert.True(Score() > 0);
         NoErrors();
     }
 
@@ -258,6 +276,27 @@ public class RoundTests : TestGame
         Assert.Equal((int)((300 + characterScores) * 1.1f * (type == BubbleType.Score ? 2 : 1)), info.score - score);
         Assert.DoesNotContain(Board(), b => b.IsBubble || Vector2.Distance(b.transform.position, at) < 1.56f);
         Assert.Equal(45, Board().Count);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ABubbleBurstingABigBlockPaysTheChainCoinsOnce()
+    {
+        StartRound();
+        DragOver(Row(7));
+        Wait(3);
+        Block bubble = Board().Single(b => b.IsBubble);
+        bubble.BubbleType = BubbleType.Time;
+        Block[] around = Board().Where(b => !b.IsBubble && !b.IsBigBlock).Take(3).ToArray();
+        for (int i = 0; i < 3; i++)
+        {
+            around[i].transform.position = bubble.transform.position + new Vector3(i - 1, -1);
+        }
+        around[2].SetContent(around[2].BlockId, around[2].Character, around[2].IsLeader, true);
+        int coins = ScoreManager.Instance.GetScoreInfo().coins;
+        DragOver(bubble);
+        Wait(3);
+        Assert.Equal(coins + 6, ScoreManager.Instance.GetScoreInfo().coins);
         NoErrors();
     }
 
