@@ -185,9 +185,8 @@ public class GuideGameBoard : MonoBehaviour
 
     private void OnBlockFlyEvent(BlockFlyInfo blockFlyInfo)
     {
-        // Both conditions must hold to skip, so a null info while the game is still running
-        // reaches ShowFloatingTsum.
-        if (blockFlyInfo == null && isGameOver)
+        // A null info has nothing to fly; a real one flies even after game over.
+        if (blockFlyInfo == null)
         {
             return;
         }
@@ -975,7 +974,7 @@ public class GuideGameBoard : MonoBehaviour
                 break;
         }
         availableBlocks.Shuffle();
-        for (int i = 0; i < count; ++i)
+        for (int i = 0; i < count && i < availableBlocks.Count; ++i)
         {
             var index = availableBlocks[i];
             var block = blocks[index];
