@@ -156,7 +156,7 @@ public class AccountRecord
     //是否升级
     public bool IsLevelUpgrade(int exp)
     {
-        return exp >= Singleton<GameplayRules>.Instance.LevelsConfig[LevelIndex];
+        return LevelIndex != -1 && exp >= Singleton<GameplayRules>.Instance.LevelsConfig[LevelIndex];
     }
 
     public void AddCoins(int count)
@@ -255,12 +255,12 @@ public class AccountRecord
     }
 
     /// <summary>
-    /// When lives are already full, no refill timer should be running, so it is cleared before
+    /// When lives are full after adding, no refill timer should be running, so it is cleared before
     /// adding.
     /// </summary>
     public void AddEnergy(int count)
     {
-        if (Energy >= InitEnergy)
+        if (Energy + count >= InitEnergy)
         {
             StartCountDownTime = 0;
         }
@@ -325,9 +325,9 @@ public class AccountRecord
 
         int energyToFill = timeDiff / EnergyAutoFillSeconds;
         StartCountDownTime += energyToFill * EnergyAutoFillSeconds;
-        // If the refill would exceed the cap, lives are set to exactly InitEnergy and the
+        // If the refill would reach the cap, lives are set to exactly InitEnergy and the
         // countdown ends.
-        if (energyToFill + Energy > InitEnergy)
+        if (energyToFill + Energy >= InitEnergy)
         {
             if (InitEnergy - Energy > 0)
             {

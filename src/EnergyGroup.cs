@@ -52,17 +52,16 @@ public class EnergyGroup : MonoBehaviour
             energyText.gameObject.SetActive(true);
             energyTime.gameObject.SetActive(false);
         }
-        // Counts above five are clamped so the loop never indexes past the five icons.
+        // Counts above five are clamped to the five icons.
         int count = AccountRecord.Instance.Energy;
         if (AccountRecord.Instance.Energy > 5)
         {
             count = 5;
         }
-        // Icons are only switched on here, so this relies on the icons starting inactive in the
-        // scene.
-        for (int i = 0; i < count; i++)
+        // One icon is shown per life and the rest are hidden.
+        for (int i = 0; i < energys.Length; i++)
         {
-            energys[i].gameObject.SetActive(true);
+            energys[i].gameObject.SetActive(i < count);
         }
     }
     private void OnDestroy()

@@ -12,11 +12,28 @@ public class EnergyTests : TestGame
         Assert.Equal(4, AccountRecord.Instance.Energy);
         Assert.Equal("14:58", TextOf("energyTime"));
         Assert.Null(Named("energyText"));
+        Assert.NotNull(Named("life4"));
+        Assert.Null(Named("life5"));
         Wait(900);
         Assert.Equal(5, AccountRecord.Instance.Energy);
         Assert.Equal(5, KVStorage.GetInt("energy"));
+        Assert.Equal(0, KVStorage.GetInt("wm_cdt"));
         Assert.Equal("5", TextOf("energyText"));
+        Assert.NotNull(Named("life5"));
         Assert.Null(Named("energyTime"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void LivesBoughtBelowFullStopTheCountdown()
+    {
+        Load("Home");
+        AccountRecord.Instance.ReduceEnergy(1);
+        AccountRecord.Instance.AddDiamonds(5);
+        Click("addEnergyBtn");
+        Click("trade1");
+        Assert.Equal(9, AccountRecord.Instance.Energy);
+        Assert.Equal(0, KVStorage.GetInt("wm_cdt"));
         NoErrors();
     }
 
