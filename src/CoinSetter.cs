@@ -12,6 +12,8 @@ public class CoinSetter : MonoBehaviour {
     [SerializeField] private TextMeshProUGUI coinText;
     [SerializeField] private Image light;
     [SerializeField] private float changeSpeed = 200f;
+    private Tweener changeTween;
+    private DG.Tweening.Sequence lightSequence;
 
 
     private void Start()
@@ -25,6 +27,8 @@ public class CoinSetter : MonoBehaviour {
     private void OnDestroy()
     {
         AccountRecord.Instance.CoinChangedEvent.RemoveListener(OnCoinChanged);
+        changeTween.Kill();
+        lightSequence.Kill();
     }
 
     /// <summary>
@@ -42,7 +46,8 @@ public class CoinSetter : MonoBehaviour {
         // 0.5 s; clamped to 0.1 to 2 s.
         float duration = Mathf.Sqrt(Mathf.Abs(coins)) / changeSpeed;
         duration = Mathf.Clamp(duration, 0.1f, 2f);
-        DOTween.To(x =>
+        changeTween.Kill();
+        changeTween = DOTween.To(x =>
         {
             coinText.text = x.ToString("N0");
         }, oldCoins, newCoins, duration);
@@ -59,8 +64,8 @@ public class CoinSetter : MonoBehaviour {
 
     private void PlayAnimation()
     {
-        DG.Tweening.Sequence seq = DOTween.Sequence();
+        lightSequence = DOTween.Sequence();
         // Slides the light in over 0.5 s, waits 5 s, and repeats forever.
-        seq.Append(light.rectTransform.DOAnchorPosX(113, 0.5f)).AppendInterval(5f).SetLoops(-1);
+        lightSequence.Append(light.rectTransform.DOAnchorPosX(113, 0.5f)).AppendInterval(5f).SetLoops(-1);
     }
 }

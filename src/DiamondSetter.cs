@@ -15,6 +15,8 @@ public class DiamondSetter : MonoBehaviour {
     private Image light;
     [SerializeField]
     private float changeSpeed = 200f;
+    private Tweener changeTween;
+    private DG.Tweening.Sequence lightSequence;
 
 
     private void Start()
@@ -28,6 +30,8 @@ public class DiamondSetter : MonoBehaviour {
     private void OnDestroy()
     {
         AccountRecord.Instance.DiamondChangedEvent.RemoveListener(OnDiamondChanged);
+        changeTween.Kill();
+        lightSequence.Kill();
     }
 
     /// <summary>
@@ -44,7 +48,8 @@ public class DiamondSetter : MonoBehaviour {
         // between 0.1 and 2 s.
         float duration = Mathf.Sqrt(Mathf.Abs(count)) / changeSpeed;
         duration = Mathf.Clamp(duration, 0.1f, 2f);
-        DOTween.To(x =>
+        changeTween.Kill();
+        changeTween = DOTween.To(x =>
         {
             diamondText.text = x.ToString("N0");
         }, olddiamond, newdiamond, duration);
@@ -64,8 +69,8 @@ public class DiamondSetter : MonoBehaviour {
         // The light loop starts 0.5 s late, passing this as the owner of the scheduled call.
         Timer.Schedule(0.5f, () =>
         {
-            DG.Tweening.Sequence seq = DOTween.Sequence();
-            seq.Append(light.rectTransform.DOAnchorPosX(113, 0.5f)).AppendInterval(5f).SetLoops(-1);
+            lightSequence = DOTween.Sequence();
+            lightSequence.Append(light.rectTransform.DOAnchorPosX(113, 0.5f)).AppendInterval(5f).SetLoops(-1);
         }, this);
     }
 }

@@ -141,15 +141,15 @@ public class ProbabilityConfig
     private float[] GetTargetProbLine(float[,] probs, int count)
     {
         // Rows must be sorted by ascending key in column 0. An exact match uses that row, a count
-        // between keys uses the row before, and reaching the last row always selects it. With keys
-        // 3, 5, 8, a count of 4 gives the row keyed 3.
+        // between keys uses the row before, and a count past the last key selects the last row.
+        // With keys 3, 5, 8, a count of 4 gives the row keyed 3.
         int targetIndex = 0;
 
         for (int i = 0; i < probs.GetLength(0); i++)
         {
             int key = (int)probs[i, 0];
 
-            if (count == key || i == probs.GetLength(0) - 1)
+            if (count == key || (i == probs.GetLength(0) - 1 && count > key))
             {
                 targetIndex = i;
                 break;

@@ -54,6 +54,21 @@ public class DataTests : TestGame
     }
 
     [Fact]
+    public void HomeCountersEndOnTheBalanceAfterChangesInQuickSuccession()
+    {
+        Load("Home");
+        AccountRecord.Instance.AddCoins(1000000);
+        AccountRecord.Instance.AddDiamonds(1000000);
+        Wait(0.5f);
+        AccountRecord.Instance.AddCoins(1);
+        AccountRecord.Instance.AddDiamonds(1);
+        Wait(2);
+        Assert.Equal("1,000,001", TextOf("coinText"));
+        Assert.Equal("1,000,001", TextOf("diamondText"));
+        NoErrors();
+    }
+
+    [Fact]
     public void LivesRefillOnePerPeriodFromTheFirstSpendUpToFive()
     {
         AccountRecord.Instance.ReduceEnergy(2);
@@ -174,11 +189,11 @@ public class DataTests : TestGame
         {
             Assert.Equal(big[i][1].AsFloat, tables.GetBigTsumProbability(big[i][0].AsInt));
         }
-        // Below the first key, the first row; between the first keys, the row below; once past
-        // the last key but one, the last row.
+        // Below the first key, the first row; between two keys, the row below; past the last
+        // key, the last row.
         Assert.Equal(big[0][1].AsFloat, tables.GetBigTsumProbability(big[0][0].AsInt - 1));
         Assert.Equal(big[0][1].AsFloat, tables.GetBigTsumProbability(big[0][0].AsInt + 1));
-        Assert.Equal(last[1].AsFloat, tables.GetBigTsumProbability(last[0].AsInt - 1));
+        Assert.Equal(big[big.Count - 2][1].AsFloat, tables.GetBigTsumProbability(last[0].AsInt - 1));
         Assert.Equal(last[1].AsFloat, tables.GetBigTsumProbability(last[0].AsInt + 1));
 
         Random.InitState(7);
