@@ -148,7 +148,7 @@ public class Character
 
     public int SkillProgress
     {
-        get { return (int)(Mathf.Clamp((float)CollectedBoxCount / BoxesRequiredCurrentSkillLevel, 0, 1) * 100); }
+        get { if (IsMaxSkillLevel) return 100; return (int)(Mathf.Clamp((float)CollectedBoxCount / BoxesRequiredCurrentSkillLevel, 0, 1) * 100); }
     }
 
     public int SkillProgressPerBox

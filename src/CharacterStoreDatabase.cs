@@ -79,11 +79,11 @@ public class CharacterStoreDatabase
             if (!notAcquisitionCharacter.Contains((int)charactersRates[i, 0]))
             {
                 sum += charactersRates[i, 1];
+                index = i;
                 // Strict less-than gives each entry the half-open range [sum-before, sum), e.g.
                 // weights 2 and 3 with random 2.0 select the second.
                 if (randomNum < sum)
                 {
-                    index = i;
                     break;
                 }
 

@@ -27,7 +27,7 @@ public class MissionManager
     {
         get
         {
-            return CurrentMissionProgress.CurrentTarget;
+            return CurrentMissionProgress == null ? null : CurrentMissionProgress.CurrentTarget;
         }
     }
     public List<Mission> AvailableMissions
@@ -72,7 +72,7 @@ public class MissionManager
     public void Win(MissionType missionType, int countThisPlay)
     {
         MissionTarget target = this.CurrentMissionTarget;
-        if (missionType != target.Type)
+        if (target == null || missionType != target.Type)
         {
             return;
         }
