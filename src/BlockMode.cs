@@ -204,8 +204,8 @@ public class TsumGroup : MonoBehaviour {
     void TsumExit() {
         light.DOKill();
         jumpSequence.Kill();
-        // Complete jumps the sequence to its end, which also invokes its AppendCallback that would
-        // start the jump loop.
+        // Complete jumps the sequence to its end without its own AppendCallbacks, so the jump loop
+        // is not started again.
         sequence.Complete();
         Reset();
         ScoreManager.Instance.TsumExit();
