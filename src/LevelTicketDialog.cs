@@ -117,12 +117,10 @@ public class LevelTicketDialog : Dialog<LevelTicketDialogContext>
         // panel even when tickets remain.
         if (dialogContext.Type == 0 && dialogContext.Character.IsCharacterLevelCap)
         {
-            LoadLevelData();
             InitMaxBottom();
         }
         else if (dialogContext.Type == 1 && dialogContext.Character.IsMaxSkillLevel)
         {
-            LoadSkillData();
             InitMaxBottom();
         }
         else if (TicketManager.Instance.CharacterLevelTicket > 0 && dialogContext.Type == 0)

@@ -95,9 +95,6 @@ public class RateUsDialog : Dialog
     {
         number = 5;
         PlayedAnim();
-        // Only five stars switches to the five-star panel; PlayedAnim switches lower ratings back.
-        fivePanel.SetActive(true);
-        fourPanel.SetActive(false);
         lastNumber = 5;
 
     }
