@@ -53,7 +53,7 @@ public class GameBoard : MonoBehaviour
     /// Weight table for the first three games, one row per game. Each row has 5 weights; with
     /// fewer characters on the board only the first characters.Count of them are drawn from.
     /// </summary>
-    private float[,] arr = new float[3, 5] {
+    private float[,] firstGamesWeights = new float[3, 5] {
        { 1,1,1,1,0.3f},
        { 1,1,1,0.5f,1},
        { 1,1,0.7f,1,1}
@@ -117,7 +117,8 @@ public class GameBoard : MonoBehaviour
         //UnityEngine.Random.range of BigBlockOrder is between 50 and 500
         bigBlockOrder = UnityEngine.Random.Range(50, 500);
 
-        // Read before the increment, so the first game ever sees 0 and uses row 0 of arr.
+        // Read before the increment, so the first game ever sees 0 and uses row 0 of
+        // firstGamesWeights.
         totalGameNum = CPlayerPrefs.GetInt("game_number", 0);
         CPlayerPrefs.SetInt("game_number", totalGameNum + 1);
         ProbabilityConfig.Instance.Init();
@@ -288,13 +289,13 @@ public class GameBoard : MonoBehaviour
             // so blocks drop from heights 8 to 19, and larger batches start taller.
             float yPos = UnityEngine.Random.Range(0, count / 4 + 1) + initHeight;
 
-            int blockId = UnityEngine.Random.Range(0, characters.Count);
-            // In the first three games the weighted arr row picks the index in place of a uniform
-            // choice.
+            int characterIndex = UnityEngine.Random.Range(0, characters.Count);
+            // In the first three games the weighted firstGamesWeights row picks the index in place of
+            // a uniform choice.
             if (totalGameNum < 3)
-                blockId = GetRandomBlockID(totalGameNum);
+                characterIndex = GetRandomCharacterIndex(totalGameNum);
 
-            var blockID = characters[blockId].ID;
+            var blockID = characters[characterIndex].ID;
             // Only the middle block of a batch can become a key (id -1). For count 45 that is
             // index 22; for a single block it is index 0.
             if (i == (count > 1 ? count / 2 : 0))
@@ -306,8 +307,7 @@ public class GameBoard : MonoBehaviour
             }
 
             // A big block appears only when the running total crosses bigBlockOrder exactly.
-            // generatedBlockCount must therefore be updated after the loop, at 284, and not inside
-            // it.
+            // generatedBlockCount must therefore be updated after the loop, and not inside it.
             var isBigBlock = generatedBlockCount + i == bigBlockOrder;
             NewBlockAtPos(blockID, isBigBlock, new Vector2(xPos, yPos), BubbleType.Normal);
         }
@@ -349,10 +349,9 @@ public class GameBoard : MonoBehaviour
     private Block CreateBlock(int blockId, bool isBigBlock, BubbleType bubbleType = BubbleType.Normal)
     {
         Block newBlock = null;
-        Stack<Block> blockStack = reusableBlocks;
-        if (blockStack.Count > 0)
+        if (reusableBlocks.Count > 0)
         {
-            newBlock = blockStack.Pop();
+            newBlock = reusableBlocks.Pop();
             // Pooled blocks are reset before their content is set again.
             newBlock.Reuse();
         }
@@ -506,8 +505,7 @@ public class GameBoard : MonoBehaviour
         possibleBlocks.Clear();
         // For a bubble the candidates are the blocks inside the blast radius, not same-id
         // neighbours.
-        var bubblePossiableBlock = GetExplosionBlocks(first);
-        possibleBlocks.AddRange(bubblePossiableBlock);
+        possibleBlocks.AddRange(GetExplosionBlocks(first));
         possibleBlocks.ForEach(x => x.SetConnectable(true));
         BubbleRing.Show(first.transform);
     }
@@ -746,12 +744,12 @@ public class GameBoard : MonoBehaviour
         //Fill the explode list
         explodeBlocks.AddRange(connectingBlocks);
         // Snapshot taken because the caller clears connectingBlocks right after this returns.
-        Block[] temp = connectingBlocks.ToArray();
-        int explodeCount = temp.Length;
+        Block[] chainBlocks = connectingBlocks.ToArray();
+        int explodeCount = chainBlocks.Length;
         int scoreCount = explodeCount;
 
         // 得分计算
-        foreach (var item in temp)
+        foreach (var item in chainBlocks)
         {
             if (item.IsBigBlock)
             {
@@ -763,13 +761,13 @@ public class GameBoard : MonoBehaviour
         bool isGenBubble = scoreCount >= GameSession.CurrentSession.BubbleRequredTsumCount && !isBubbleExplode && !isFinalReward && !isSilentExplode;
 
         // dispose the key block
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < chainBlocks.Length; i++)
         {
-            var currentBlock = temp[i];
+            var currentBlock = chainBlocks[i];
             Block nextBlock = null;
-            if (i + 1 < temp.Length)
+            if (i + 1 < chainBlocks.Length)
             {
-                nextBlock = temp[i + 1];
+                nextBlock = chainBlocks[i + 1];
             }
             // Each block is linked to the next one in chain order, so PreExplode must run before
             // any reordering.
@@ -790,14 +788,14 @@ public class GameBoard : MonoBehaviour
         {
             // Swaps the middle block with the last, which moves the score position to the middle.
             // For 5 blocks index 2 is swapped; for 4 blocks index 1.
-            Transform one = temp[(temp.Length + 1) / 2 - 1].transform;
-            Vector3 newPosition = one.position;
-            one.position = temp.Last().transform.position;
-            temp.Last().transform.position = newPosition;
+            Transform middle = chainBlocks[(chainBlocks.Length + 1) / 2 - 1].transform;
+            Vector3 newPosition = middle.position;
+            middle.position = chainBlocks.Last().transform.position;
+            chainBlocks.Last().transform.position = newPosition;
         }
 
         //Show the exploded anim, detect if generate bubble
-        temp.First().Explode(canvas, coinText, OnExplodeComplete, temp, 0, explodeCount, scoreCount, isGenBubble, isBubbleExplode, 0, isFever, isSkillExplode, isSilentExplode);
+        chainBlocks.First().Explode(canvas, coinText, OnExplodeComplete, chainBlocks, 0, explodeCount, scoreCount, isGenBubble, isBubbleExplode, 0, isFever, isSkillExplode, isSilentExplode);
 
         //The effect after explode
         if (scoreCount > 0)
@@ -807,13 +805,13 @@ public class GameBoard : MonoBehaviour
             {
                 // Only a Score bubble changes the multiplier (x2); other types apply their own
                 // side effect.
-                BubbleBonus(temp.First(), out multipleScore);
+                BubbleBonus(chainBlocks.First(), out multipleScore);
             }
             ScoreManager.Instance.UpdateCombo();
             ScoreManager.Instance.UpdateSingleCount(scoreCount);
             int score = ScoreManager.Instance.GetScore(explodeBlocks, scoreCount, multipleScore);
             // A bubble blast scores at the bubble; a normal chain scores at the last link.
-            int index = isBubbleExplode ? 0 : temp.Length - 1; // The position of switching
+            int index = isBubbleExplode ? 0 : chainBlocks.Length - 1; // The position of switching
             // Silent explosions add the score after 2 s with no popup and return early.
             if (isSilentExplode)
             {
@@ -821,12 +819,12 @@ public class GameBoard : MonoBehaviour
 
                 return;
             }
-            Vector2 pos = temp[index].transform.position;
+            Vector2 pos = chainBlocks[index].transform.position;
             PlayScoreAnim(score, scoreCount, pos, ScoreManager.Instance.UpdateScore(scoreCount, score), isBubbleExplode);
         }
     }
 
-    private void OnExplodeComplete(Block block, Block[] temp, int index, int explodeCount, int scoreCount, bool isGenBubble, bool isBubbleExplode, bool isSkillExplode)
+    private void OnExplodeComplete(Block block, Block[] chainBlocks, int index, int explodeCount, int scoreCount, bool isGenBubble, bool isBubbleExplode, bool isSkillExplode)
     {
         // When a bubble is earned, the last exploded block is turned into the bubble rather than
         // recycled.
@@ -840,23 +838,23 @@ public class GameBoard : MonoBehaviour
             bool isGenKey = false;
             // The kept bubble block is excluded from recycling, so the pool never holds a live
             // block.
-            for (var i = 0; i < (!isGenBubble ? temp.Length : temp.Length - 1); ++i)
+            for (var i = 0; i < (!isGenBubble ? chainBlocks.Length : chainBlocks.Length - 1); ++i)
             {
-                temp[i].gameObject.SetActive(false);
-                reusableBlocks.Push(temp[i]);
-                if (explodeBlocks.Contains(temp[i]))
+                chainBlocks[i].gameObject.SetActive(false);
+                reusableBlocks.Push(chainBlocks[i]);
+                if (explodeBlocks.Contains(chainBlocks[i]))
                 {
-                    explodeBlocks.Remove(temp[i]);
+                    explodeBlocks.Remove(chainBlocks[i]);
                 }
-                if (temp[i].IsKey)
+                if (chainBlocks[i].IsKey)
                 {
                     // A destroyed key lets the refill create a new one, up to maxKeyCount.
                     isGenKey = true;
                 }
             }
-            if (isGenBubble && explodeBlocks.Contains(temp.Last()))
+            if (isGenBubble && explodeBlocks.Contains(chainBlocks.Last()))
             {
-                explodeBlocks.Remove(temp.Last());
+                explodeBlocks.Remove(chainBlocks.Last());
             }
             // Refills the same number that exploded, less one slot for a kept bubble.
             GenerateBlocks(explodeCount, isGenBubble && !isBubbleExplode ? 1 : 0, isGenKey && currentKeyCount < maxKeyCount);
@@ -893,10 +891,10 @@ public class GameBoard : MonoBehaviour
         //大概率触发，新生成的block是一个bigBlock(双格)
         float probability = ProbabilityConfig.Instance.GetBigTsumProbability(count);
 
-        int randomBitScore = UnityEngine.Random.Range(0, 100);
+        int randomPercent = UnityEngine.Random.Range(0, 100);
         // On a hit the very next generated block becomes big, overriding the random order set in
         // Initialize.
-        if (randomBitScore < probability)
+        if (randomPercent < probability)
         {
             bigBlockOrder = generatedBlockCount + 1;
         }
@@ -1194,42 +1192,42 @@ public class GameBoard : MonoBehaviour
         if (connectingBlocks.Count > 0)
         {
             //按索引扫描位分组
-            var temp = new Dictionary<int, List<Block>>();
+            var blocksByArea = new Dictionary<int, List<Block>>();
             foreach (var block in connectingBlocks)
             {
                 List<Block> saveBlocks;
-                if (temp.ContainsKey(block.areaIndex))
+                if (blocksByArea.ContainsKey(block.areaIndex))
                 {
-                    saveBlocks = temp[block.areaIndex];
+                    saveBlocks = blocksByArea[block.areaIndex];
                 }
                 else
                 {
                     saveBlocks = new List<Block>();
-                    temp.Add(block.areaIndex, saveBlocks);
+                    blocksByArea.Add(block.areaIndex, saveBlocks);
                 }
                 saveBlocks.Add(block);
             }
 
             // Within each area the first block becomes the big morphed block, and the rest are
             // silently exploded below.
-            foreach (var saveBlocks in temp)
+            foreach (var area in blocksByArea)
             {
-                var blocks = saveBlocks.Value;
+                var areaBlocks = area.Value;
                 List<BlockFlyInfo> list = new List<BlockFlyInfo>();
-                foreach (var block in blocks)
+                foreach (var block in areaBlocks)
                 {
                     list.Add(block.GetGenMummyBlockFlyInfo());
                 }
 
-                var block1 = blocks[0];
+                var keptBlock = areaBlocks[0];
                 // Removed before DoExplode, so the kept block is neither exploded nor recycled.
-                connectingBlocks.Remove(block1);
-                block1.SkillReset();
-                block1.ShowGenMummyEffect(list, () =>
+                connectingBlocks.Remove(keptBlock);
+                keptBlock.SkillReset();
+                keptBlock.ShowGenMummyEffect(list, () =>
                 {
-                    this.blocks.Remove(block1);
-                    SetBlockContent(block1, tsumSkillContext.blockId, true, block1.transform.position, BubbleType.Normal, true);
-                    block1.UpdateGenMummySprite(tsumSkillContext);
+                    this.blocks.Remove(keptBlock);
+                    SetBlockContent(keptBlock, tsumSkillContext.blockId, true, keptBlock.transform.position, BubbleType.Normal, true);
+                    keptBlock.UpdateGenMummySprite(tsumSkillContext);
                 });
 
             }
@@ -1421,21 +1419,21 @@ public class GameBoard : MonoBehaviour
 
     #region Glocal Block
 
-    public int GetRandomBlockID(int index)
+    public int GetRandomCharacterIndex(int row)
     {
         float totalPro = 0;
         // Weighted pick over one row. Row 0 sums to 4.3, so index 4 (weight 0.3) is chosen about
         // 7% of the time and the others about 23% each.
-        int length = Mathf.Min(arr.GetLength(1), characters.Count);
+        int length = Mathf.Min(firstGamesWeights.GetLength(1), characters.Count);
         for (int i = 0; i < length; i++)
         {
-            totalPro += arr[index, i];
+            totalPro += firstGamesWeights[row, i];
         }
         float randomPro = UnityEngine.Random.Range(0, totalPro);
         totalPro = 0;
         for (int i = 0; i < length; i++)
         {
-            totalPro += arr[index, i];
+            totalPro += firstGamesWeights[row, i];
             if (totalPro > randomPro)
             {
                 return i;

@@ -306,10 +306,9 @@ public class GuideGameBoard : MonoBehaviour
     private Block CreateBlock(int blockId, bool isBigBlock, BubbleType bubbleType = BubbleType.Normal)
     {
         Block block = null;
-        Stack<Block> reusable = reusableBlocks;
-        if (reusable.Count > 0)
+        if (reusableBlocks.Count > 0)
         {
-            block = reusable.Pop();
+            block = reusableBlocks.Pop();
             block.Reuse();
         }
         else
@@ -380,7 +379,7 @@ public class GuideGameBoard : MonoBehaviour
         {
             return;
         }
-        if (UnityEngine.Input.touchCount > 0)
+        if (Input.touchCount > 0)
         {
             UpdateConnectBlock();
         }
@@ -428,8 +427,7 @@ public class GuideGameBoard : MonoBehaviour
             }
         }
         possibleBlocks.Clear();
-        var explosionBlocks = GetExplosionBlocks(first);
-        possibleBlocks.AddRange(explosionBlocks);
+        possibleBlocks.AddRange(GetExplosionBlocks(first));
         possibleBlocks.ForEach(x => x.SetConnectable(true));
         BubbleRing.Show(first.transform);
     }
@@ -474,8 +472,7 @@ public class GuideGameBoard : MonoBehaviour
     {
         foreach (Block block in connectingBlocks)
         {
-            var aura = block.coverRenderer.gameObject;
-            aura.SetActive(false);
+            block.coverRenderer.gameObject.SetActive(false);
         }
         foreach (Block block in possibleBlocks)
         {
@@ -490,13 +487,11 @@ public class GuideGameBoard : MonoBehaviour
             block.DetectFinger(false);
             block.HidePoint();
             block.CoinDisable();
-            var aura = block.coverRenderer.gameObject;
-            aura.SetActive(false);
+            block.coverRenderer.gameObject.SetActive(false);
         }
         foreach (Block block in possibleBlocks)
         {
-            var aura = block.coverRenderer.gameObject;
-            aura.SetActive(false);
+            block.coverRenderer.gameObject.SetActive(false);
         }
     }
 
@@ -574,7 +569,7 @@ public class GuideGameBoard : MonoBehaviour
     private List<Block> GetExplosionBlocks(Block currentBlock)
     {
         float r = 1.9499999f;
-        List<Block> blocks = new List<Block>();
+        List<Block> result = new List<Block>();
         Collider2D[] colliders = Physics2D.OverlapCircleAll(currentBlock.transform.position, r);
         if (colliders != null && colliders.Length > 0)
         {
@@ -583,7 +578,7 @@ public class GuideGameBoard : MonoBehaviour
                 Block block = col.gameObject.GetComponent<Block>();
                 if (block && !block.IsBubble && currentBlock != block && !explodeBlocks.Contains(block))
                 {
-                    blocks.Add(block);
+                    result.Add(block);
                 }
                 // The overlap results here are never read, so the returned list does not depend on
                 // them.
@@ -591,7 +586,7 @@ public class GuideGameBoard : MonoBehaviour
                 col.OverlapCollider(new ContactFilter2D(), current);
             }
         }
-        return blocks;
+        return result;
     }
 
     private void UpdateConnectBlock()
@@ -642,12 +637,12 @@ public class GuideGameBoard : MonoBehaviour
         else if (connectingBlocks.Count == 1 && connectingBlocks.First().IsBubble)
         {
             Block first = connectingBlocks.First();
-            // This local list shadows the field; GetExplosionBlocks still filters against the
-            // field, leaving out blocks that are already exploding.
-            var explodeBlocks = GetExplosionBlocks(first);
-            if (explodeBlocks.Count > 0)
+            // GetExplosionBlocks filters against explodeBlocks, leaving out blocks that are already
+            // exploding.
+            var bubbleExplodeList = GetExplosionBlocks(first);
+            if (bubbleExplodeList.Count > 0)
             {
-                connectingBlocks.AddRange(explodeBlocks);
+                connectingBlocks.AddRange(bubbleExplodeList);
             }
             BubbleExplode(first);
         }
@@ -675,13 +670,13 @@ public class GuideGameBoard : MonoBehaviour
     private void DoExplode(bool isBubbleExplode = false, bool isSkillExplode = false, bool isFinalReward = false)
     {
         explodeBlocks.AddRange(connectingBlocks);
-        Block[] temp = connectingBlocks.ToArray();
-        int explodeCount = temp.Length;
+        Block[] chainBlocks = connectingBlocks.ToArray();
+        int explodeCount = chainBlocks.Length;
 
         // A big block counts as five: itself plus four. Example: a chain of six with one big block
         // gives singleBlockCount 10.
         int singleBlockCount = explodeCount;
-        foreach (Block block in temp)
+        foreach (Block block in chainBlocks)
         {
             if (block.IsBigBlock)
             {
@@ -691,18 +686,17 @@ public class GuideGameBoard : MonoBehaviour
         // Bubble, skill and final-reward explosions never create a new bubble, whatever their
         // size.
         bool isGenBubble = singleBlockCount >= GameSession.CurrentSession.BubbleRequredTsumCount && !isBubbleExplode && !isSkillExplode && !isFinalReward;
-        for (int i = 0; i < temp.Length; ++i)
+        for (int i = 0; i < chainBlocks.Length; ++i)
         {
-            Block block = temp[i];
+            Block block = chainBlocks[i];
             Block nextBlock = null;
-            if (i + 1 < temp.Length)
+            if (i + 1 < chainBlocks.Length)
             {
-                nextBlock = temp[i + 1];
+                nextBlock = chainBlocks[i + 1];
             }
             block.PreExplode(nextBlock);
             if (block.IsBubble)
             {
-                var bubble_type = block.BubbleType;
                 SoundManager.BubbleExplodeSound(this);
             }
             // Blocks leave the board list at once, so UpdatePossibleBlocks and the skill events
@@ -710,9 +704,9 @@ public class GuideGameBoard : MonoBehaviour
             blocks.Remove(block);
         }
         // The explode sequence starts from the first block. OnExplodeComplete is called back with
-        // each block's index, and temp is assumed non-empty; every caller checks that the chain
-        // has entries first.
-        temp[0].Explode(canvas, coinText, OnExplodeComplete, temp, 0, explodeCount, singleBlockCount, isGenBubble, isBubbleExplode, 0, isFever, isSkillExplode);
+        // each block's index, and chainBlocks is assumed non-empty; every caller checks that the
+        // chain has entries first.
+        chainBlocks[0].Explode(canvas, coinText, OnExplodeComplete, chainBlocks, 0, explodeCount, singleBlockCount, isGenBubble, isBubbleExplode, 0, isFever, isSkillExplode);
 
         if (singleBlockCount > 0)
         {
@@ -721,7 +715,7 @@ public class GuideGameBoard : MonoBehaviour
             {
                 // Only the Score bubble changes the multiplier, to 2; every other bubble type
                 // keeps 1.
-                BubbleBonus(temp[0], out scoreMultiplier);
+                BubbleBonus(chainBlocks[0], out scoreMultiplier);
             }
             ScoreManager.Instance.UpdateCombo();
             ScoreManager.Instance.UpdateSingleCount(singleBlockCount);
@@ -742,7 +736,7 @@ public class GuideGameBoard : MonoBehaviour
     /// first Length-1 blocks go back to the pool. Cleanup runs on the last index, or on the one
     /// before it when the last index is the one becoming the bubble.
     /// </summary>
-    private void OnExplodeComplete(Block block, Block[] temp, int index, int explodeCount, int scoreCount, bool isGenBubble, bool isBubbleExplode, bool isSkillExplode)
+    private void OnExplodeComplete(Block block, Block[] chainBlocks, int index, int explodeCount, int scoreCount, bool isGenBubble, bool isBubbleExplode, bool isSkillExplode)
     {
         if (!isBubbleExplode && isGenBubble && index == explodeCount - 1 && !isSkillExplode)
         {
@@ -752,21 +746,21 @@ public class GuideGameBoard : MonoBehaviour
         }
         else if (index == explodeCount - 1 || (!isBubbleExplode && isGenBubble && index == explodeCount - 2))
         {
-            int total = isGenBubble ? temp.Length - 1 : temp.Length;
+            int total = isGenBubble ? chainBlocks.Length - 1 : chainBlocks.Length;
             for (int i = 0; i < total; ++i)
             {
-                temp[i].gameObject.SetActive(false);
-                reusableBlocks.Push(temp[i]);
-                if (explodeBlocks.Contains(temp[i]))
+                chainBlocks[i].gameObject.SetActive(false);
+                reusableBlocks.Push(chainBlocks[i]);
+                if (explodeBlocks.Contains(chainBlocks[i]))
                 {
-                    explodeBlocks.Remove(temp[i]);
+                    explodeBlocks.Remove(chainBlocks[i]);
                 }
             }
             // The surviving bubble block is still dropped from explodeBlocks, so
             // GetExplosionBlocks and the skill filters can pick it again.
-            if (isGenBubble && explodeBlocks.Contains(temp.Last()))
+            if (isGenBubble && explodeBlocks.Contains(chainBlocks.Last()))
             {
-                explodeBlocks.Remove(temp.Last());
+                explodeBlocks.Remove(chainBlocks.Last());
             }
 
             // 引导爆炸
@@ -777,9 +771,7 @@ public class GuideGameBoard : MonoBehaviour
             }
             else if (guideStep == 2 && !bubbleExplodeFirst)
             {
-                int count = 20;
-                int isGenBubble1 = isGenBubble && !isBubbleExplode ? 1 : 0;
-                GenerateBlocks(count, isGenBubble1);
+                GenerateBlocks(20, isGenBubble && !isBubbleExplode ? 1 : 0);
                 bubbleExplodeFirst = true;
                 guidePanel.HideHand();
             }
@@ -790,17 +782,13 @@ public class GuideGameBoard : MonoBehaviour
         if (isBubbleExplode && guideStep == 2)
         {
             //刷新
-            int count = 10;
-            int isGenBubble1 = isGenBubble && !isBubbleExplode ? 1 : 0;
-            GenerateBlocks(count, isGenBubble1);
+            GenerateBlocks(10, isGenBubble && !isBubbleExplode ? 1 : 0);
             guidePanel.HideHand();
             guideStep += 1;
             KVStorage.SetInt("Guide_step", guideStep);
             KVStorage.Flush();
             guidePanel.ShowWithContext(3, guideSprite[2], "Your MyPet is Alien, so clear Alien to charge it up. Once it glows yellow, tap it!", "MyPet Skill", false);
-            int count1 = 10;
-            int isGenBubble2 = isGenBubble && !isBubbleExplode ? 1 : 0;
-            GenerateBlocks(count1, isGenBubble2);
+            GenerateBlocks(10, isGenBubble && !isBubbleExplode ? 1 : 0);
             foreach (var item in blocks)
             {
                 UnityUtil.SetAlpha(item.transform.GetChild(0).GetComponent<SpriteRenderer>(), 1f);
@@ -892,9 +880,9 @@ public class GuideGameBoard : MonoBehaviour
         }
         // The refresh areas are active only during the 0.2 s push; after it gravity is restored to
         // the normal or fever value.
-        foreach (GameObject card1 in refreshArea)
+        foreach (GameObject area in refreshArea)
         {
-            card1.SetActive(true);
+            area.SetActive(true);
         }
         blocks.ForEach(x => x.SetRigibodyForce(force));
         Timer.Schedule(0.2f, () =>
@@ -907,9 +895,9 @@ public class GuideGameBoard : MonoBehaviour
             {
                 blocks.ForEach(x => x.SetGravityScale(GameData.gravityScale));
             }
-            foreach (GameObject card in refreshArea)
+            foreach (GameObject area in refreshArea)
             {
-                card.SetActive(false);
+                area.SetActive(false);
             }
         }, this);
         UserBehavior.Instance.PlayShuffle();
