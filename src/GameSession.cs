@@ -13,8 +13,8 @@ public class GameSession
     public static GameSession StartSession(GameBonusItems bonusItems)
     {
         // Replaces any previous session; callers then read the new one through CurrentSession.
-        GameSession.CurrentSession = new GameSession(bonusItems);
-        return GameSession.CurrentSession;
+        CurrentSession = new GameSession(bonusItems);
+        return CurrentSession;
     }
     public GameSession(GameBonusItems items = null)
     {        

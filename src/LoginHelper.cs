@@ -71,14 +71,14 @@ public class LoginHelper
     /// </summary>
     public static bool Logout(GameObject gameObject)
     {
-        var userInfo = LoginHelper.GetLoginUserInfo();
+        var userInfo = GetLoginUserInfo();
         if (userInfo != null)
         {
             if(userInfo.AuthType == AuthType.Facebook)
             {
                 FacebookLogin.Instance(gameObject).Logout();
             }
-            PlayerPrefs.DeleteKey(LoginHelper.PREF_KEY);
+            PlayerPrefs.DeleteKey(PREF_KEY);
             userInfoStatic = null;
             return true;
         }

@@ -74,14 +74,14 @@ public class SoundManager : MonoSingleton<SoundManager>
         // The mute flag is read once at startup. A later change must assign isQuiet directly, or
         // it takes effect only after a restart.
         isQuiet = CPlayerPrefs.GetBool("is_quiet_sound", false);
-        MonoSingleton<SoundManager>.Instance.homeBGM.volume = 0.8f;
+        Instance.homeBGM.volume = 0.8f;
     }
 
     public static void PauseBgm()
     {
-        if (MonoSingleton<SoundManager>.Instance)
+        if (Instance)
         {
-            MonoSingleton<SoundManager>.Instance.bgms.ForEach(x =>
+            Instance.bgms.ForEach(x =>
             {
                 if (x.isPlaying)
                 {
@@ -97,20 +97,20 @@ public class SoundManager : MonoSingleton<SoundManager>
     /// </summary>
     public static void UnPaseBgm(bool isFever)
     {
-        if (MonoSingleton<SoundManager>.Instance)
+        if (Instance)
         {
             if (isFever)
             {
-                MonoSingleton<SoundManager>.Instance.feverBGM.UnPause();
-                if (!MonoSingleton<SoundManager>.Instance.feverBGM.isPlaying)
+                Instance.feverBGM.UnPause();
+                if (!Instance.feverBGM.isPlaying)
                 {
                     PlayFeverMusic();
                 }
             }
             else
             {
-                MonoSingleton<SoundManager>.Instance.levelBGM.UnPause();
-                if (!MonoSingleton<SoundManager>.Instance.levelBGM.isPlaying)
+                Instance.levelBGM.UnPause();
+                if (!Instance.levelBGM.isPlaying)
                 {
                     PlayLevelMusic();
                 }
@@ -141,20 +141,20 @@ public class SoundManager : MonoSingleton<SoundManager>
         // Every pooled source is stored under this one id, so any idle source can be reused for
         // any clip.
         string id = "audio_source";
-        var go = audioSourceCache.PopCache(id);
+        var sourceObject = audioSourceCache.PopCache(id);
         AudioSource source;
         // The cache is empty, or every source is still busy, so a new child source is created.
         // playOnAwake is off so the source makes no sound when it is created.
-        if (!go)
+        if (!sourceObject)
         {
-            go = new GameObject("ReuseAudioSource");
-            go.transform.parent = this.transform;
-            source = go.AddComponent<AudioSource>();
+            sourceObject = new GameObject("ReuseAudioSource");
+            sourceObject.transform.parent = this.transform;
+            source = sourceObject.AddComponent<AudioSource>();
             source.playOnAwake = false;
         }
         else
         {
-            source = go.GetComponent<AudioSource>();
+            source = sourceObject.GetComponent<AudioSource>();
         }
         source.clip = clip;
         source.PlayOneShot(clip, volumeScale);
@@ -164,7 +164,7 @@ public class SoundManager : MonoSingleton<SoundManager>
         // s clip returns its source after 0.5 s.
         Timer.Schedule(clip.length + 0.1f, () =>
         {
-            audioSourceCache.SaveCache(id, go);
+            audioSourceCache.SaveCache(id, sourceObject);
         }, this);
     }
 
@@ -196,13 +196,13 @@ public class SoundManager : MonoSingleton<SoundManager>
     {
         if (isQuiet)
             return;
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
             StopLevelMusic();
             StopFeverMusic();
-            if (!MonoSingleton<SoundManager>.Instance.homeBGM.isPlaying)
+            if (!Instance.homeBGM.isPlaying)
             {
-                MonoSingleton<SoundManager>.Instance.homeBGM.Play();
+                Instance.homeBGM.Play();
             }
         }
     }
@@ -211,13 +211,13 @@ public class SoundManager : MonoSingleton<SoundManager>
     /// </summary>
     public static void StopHomeMusic()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
             StopLevelMusic();
             StopFeverMusic();
-            if (MonoSingleton<SoundManager>.Instance.homeBGM.isPlaying)
+            if (Instance.homeBGM.isPlaying)
             {
-                MonoSingleton<SoundManager>.Instance.homeBGM.Stop();
+                Instance.homeBGM.Stop();
             }
         }
     }
@@ -226,82 +226,82 @@ public class SoundManager : MonoSingleton<SoundManager>
     {
         if (isQuiet)
             return;
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
             // StopHomeMusic also stops the fever track, so the next line only repeats that stop.
             StopHomeMusic();
             StopFeverMusic();
-            if (!MonoSingleton<SoundManager>.Instance.levelBGM.isPlaying)
+            if (!Instance.levelBGM.isPlaying)
             {
-                MonoSingleton<SoundManager>.Instance.levelBGM.Play();
+                Instance.levelBGM.Play();
             }
         }
     }
     public static void StopLevelMusic()
     {
-        if (MonoSingleton<SoundManager>.Instance != null && MonoSingleton<SoundManager>.Instance.levelBGM.isPlaying)
+        if (Instance != null && Instance.levelBGM.isPlaying)
         {
-            MonoSingleton<SoundManager>.Instance.levelBGM.Stop();
+            Instance.levelBGM.Stop();
         }
     }
     public static void PlayFeverMusic()
     {
         if (isQuiet)
             return;
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
             StopHomeMusic();
             StopLevelMusic();
-            if (!MonoSingleton<SoundManager>.Instance.feverBGM.isPlaying)
+            if (!Instance.feverBGM.isPlaying)
             {
-                MonoSingleton<SoundManager>.Instance.feverBGM.Play();
+                Instance.feverBGM.Play();
             }
         }
     }
     public static void StopFeverMusic()
     {
-        if (MonoSingleton<SoundManager>.Instance != null && MonoSingleton<SoundManager>.Instance.feverBGM.isPlaying)
+        if (Instance != null && Instance.feverBGM.isPlaying)
         {
-            MonoSingleton<SoundManager>.Instance.feverBGM.Stop();
+            Instance.feverBGM.Stop();
         }
     }
 
     public static void ClickSound()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
             // Clicks are played at three times the normal volume scale.
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.click, 3);
+            Instance.PlaySound(Instance.click, 3);
         }
     }
     public static void ReadySound()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.ready);
+            Instance.PlaySound(Instance.ready);
         }
     }
     public static void GoSound()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.go);
+            Instance.PlaySound(Instance.go);
         }
     }
     public static void TimeupSound()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.timeup);
+            Instance.PlaySound(Instance.timeup);
         }
     }
     public static void CoinSound()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
             // Coin pickups reuse the first explosion clip. The combo explosion sequence below
             // starts at the second clip.
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.explodes[0]);
+            Instance.PlaySound(Instance.explodes[0]);
         }
     }
 
@@ -313,9 +313,9 @@ public class SoundManager : MonoSingleton<SoundManager>
     {
         if (isQuiet)
             return;
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            mono.StartCoroutine(MonoSingleton<SoundManager>.Instance.PlayReusableSoundCoroutine(MonoSingleton<SoundManager>.Instance.connect, 2));
+            mono.StartCoroutine(Instance.PlayReusableSoundCoroutine(Instance.connect, 2));
         }
     }
     static int lastExplodeSoundIndex = 0;
@@ -331,23 +331,23 @@ public class SoundManager : MonoSingleton<SoundManager>
     {
         if (isQuiet)
             return;
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
             // The sequence returns to the start only after it has reached the top and a new combo
             // value arrives. Calls within the same combo keep holding at the top clip.
-            if (isNeedReset && SoundManager.lastComobo != combos)
+            if (isNeedReset && lastComobo != combos)
             {
                 explodeSoundReachHighCount = 0;
                 lastExplodeSoundIndex = 0;
                 isNeedReset = false;
             }
-            int index1 = lastExplodeSoundIndex + 1;
+            int clipIndex = lastExplodeSoundIndex + 1;
             // Reaching the top with a combo value different from the last call arms the reset.
             // Because the threshold is 1, the first such call arms it.
-            if (index1 >= MonoSingleton<SoundManager>.Instance.explodes.Length - 1)
+            if (clipIndex >= Instance.explodes.Length - 1)
             {
-                index1 = MonoSingleton<SoundManager>.Instance.explodes.Length - 1;
-                if (SoundManager.lastComobo != combos)
+                clipIndex = Instance.explodes.Length - 1;
+                if (lastComobo != combos)
                 {
                     explodeSoundReachHighCount++;
                     if (explodeSoundReachHighCount >= 1)
@@ -357,9 +357,9 @@ public class SoundManager : MonoSingleton<SoundManager>
                     }
                 }
             }
-            lastExplodeSoundIndex = index1;
-            SoundManager.lastComobo = combos;
-            mono.StartCoroutine(MonoSingleton<SoundManager>.Instance.PlayReusableSoundCoroutine(MonoSingleton<SoundManager>.Instance.explodes[index1], 0.6f));
+            lastExplodeSoundIndex = clipIndex;
+            lastComobo = combos;
+            mono.StartCoroutine(Instance.PlayReusableSoundCoroutine(Instance.explodes[clipIndex], 0.6f));
         }
     }
 
@@ -372,61 +372,61 @@ public class SoundManager : MonoSingleton<SoundManager>
         explodeSoundReachHighCount = 0;
         lastExplodeSoundIndex = 0;
         isNeedReset = false;
-        SoundManager.lastComobo = 0;
+        lastComobo = 0;
     }
 
     public static void FeverExplodeSound(MonoBehaviour mono)
     {
         if (isQuiet)
             return;
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            mono.StartCoroutine(MonoSingleton<SoundManager>.Instance.PlayReusableSoundCoroutine(MonoSingleton<SoundManager>.Instance.explodes_fever, 0.6f));
+            mono.StartCoroutine(Instance.PlayReusableSoundCoroutine(Instance.explodes_fever, 0.6f));
         }
     }
 
     public static void BubbleExplodeSound(MonoBehaviour mono)
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.bubbleExplode, 2);
+            Instance.PlaySound(Instance.bubbleExplode, 2);
         }
     }
 
     public static void BubbleCreateSound(MonoBehaviour mono)
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.bubbleCreate);
+            Instance.PlaySound(Instance.bubbleCreate);
         }
     }
 
     public static void FullSkillSound(MonoBehaviour mono)
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.fullSkill, 2);
+            Instance.PlaySound(Instance.fullSkill, 2);
         }
     }
 
     public static void SkillEnterSound(MonoBehaviour mono)
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.skillEnter);
+            Instance.PlaySound(Instance.skillEnter);
         }
     }
 
     public static void TsumSkillSound(MonoBehaviour mono, int type)
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
             // No entry for this block id means no sound. Array.Find returns null and the call is
             // skipped.
-            var s = System.Array.Find(MonoSingleton<SoundManager>.Instance.skillSounds, x => x.blockId == type);
+            var s = System.Array.Find(Instance.skillSounds, x => x.blockId == type);
             if (s != null)
             {
-                MonoSingleton<SoundManager>.Instance.PlaySound(s.skillSound);
+                Instance.PlaySound(s.skillSound);
             }
         }
     }
@@ -435,41 +435,41 @@ public class SoundManager : MonoSingleton<SoundManager>
 
     public static void UpGradeSound()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.upGrade);
+            Instance.PlaySound(Instance.upGrade);
         }
     }
 
     public static void NewRecordSound()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.newRecord);
+            Instance.PlaySound(Instance.newRecord);
         }
     }
 
     public static void GameBeginSound()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.gameBegin, 2);
+            Instance.PlaySound(Instance.gameBegin, 2);
         }
     }
 
     public static void FinishCollectSound()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.finishCollect);
+            Instance.PlaySound(Instance.finishCollect);
         }
     }
 
     public static void EnergyBuckleSound()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.energyBuckle);
+            Instance.PlaySound(Instance.energyBuckle);
         }
     }
 
@@ -480,10 +480,10 @@ public class SoundManager : MonoSingleton<SoundManager>
     /// </summary>
     public static float EnterFeverSound()
     {
-        if (MonoSingleton<SoundManager>.Instance != null)
+        if (Instance != null)
         {
-            MonoSingleton<SoundManager>.Instance.PlaySound(MonoSingleton<SoundManager>.Instance.enterFever);
-            return MonoSingleton<SoundManager>.Instance.enterFever.length;
+            Instance.PlaySound(Instance.enterFever);
+            return Instance.enterFever.length;
         }
         return 0;
     }
