@@ -157,7 +157,7 @@ public class CharacterCollection
     {
         // Needs CurrentCharacter set. Each character counts only under the first color tag it has,
         // in this order.
-        var allCharacters = CharacterDatabase.Instance.GetGetCharacterInfos();
+        var allCharacters = CharacterDatabase.Instance.GetCharacterInfos();
         string[] colors = new string[] { "blue", "red", "violet", "yellow", "green" };
         List<int> currentCharacterColorIDs = new List<int>();
         Dictionary<string, List<int>> tagCharacters = new Dictionary<string, List<int>>

@@ -9,7 +9,7 @@ public class CharacterDatabase
     public static CharacterDatabase Instance { get { return instance; } }
 
     public int CharacterCount { get; private set; }
-    public Dictionary<int, CharacterInfo> GetGetCharacterInfos()
+    public Dictionary<int, CharacterInfo> GetCharacterInfos()
     {
         return characterInfos;
     }
@@ -23,9 +23,9 @@ public class CharacterDatabase
 
     public List<CharacterUpgradeStage> CharacterUpgradeStages { get; private set; }
 
-    public CharacterUpgradeStage GetCharacterUpgradeStage(int characterID)
+    public CharacterUpgradeStage GetCharacterUpgradeStage(int level)
     {
-        return (from c in CharacterUpgradeStages where c.Level == characterID select c).FirstOrDefault();
+        return (from c in CharacterUpgradeStages where c.Level == level select c).FirstOrDefault();
     }
 
     private static CharacterDatabase instance = new CharacterDatabase();

@@ -207,7 +207,7 @@ public class GiftCell : MonoBehaviour
         jsonObject.Add("local_gifts",giftJArr);
         foreach (var gift in giftList)
         {
-            giftJArr.Add(GiftItem.ParseObjectToString(gift));
+            giftJArr.Add(GiftItem.ConvertToJson(gift));
         }
         
         // The tickets were already granted before this write, so the entry's removal happens after

@@ -15,7 +15,7 @@ public class GiftItem
     /// Only id, type and count are written; user fields and Timestamp are not kept in the stored
     /// form.
     /// </summary>
-    public static JSONObject ParseObjectToString(GiftItem giftItem)
+    public static JSONObject ConvertToJson(GiftItem giftItem)
     {
         JSONObject jsonObject = new JSONObject();
         jsonObject.Add("gift_id", giftItem.GiftId);

@@ -29,7 +29,7 @@ public class GiftManager
     }
     public Dictionary<string, int> SendTimeDic = new Dictionary<string, int>();
 
-    public const string PrefsKeyPrefix = "heart_send_dic";
+    public const string PrefsKey = "heart_send_dic";
 
     private GiftManager()
     {
@@ -43,7 +43,7 @@ public class GiftManager
     public Dictionary<string, int> GetSendTime()
     {
         // With no saved record, the existing dictionary is kept, which is empty on first use.
-        string json = PlayerPrefs.GetString(PrefsKeyPrefix, null);
+        string json = PlayerPrefs.GetString(PrefsKey, null);
         if (!string.IsNullOrEmpty(json))
         {
             SendTimeDic = Parse(json);
@@ -63,7 +63,7 @@ public class GiftManager
 
         // The whole dictionary is rewritten on each send as entries of the form {"i": id, "t":
         // unix seconds}.
-        PlayerPrefs.SetString(PrefsKeyPrefix, ConvertToJson());
+        PlayerPrefs.SetString(PrefsKey, ConvertToJson());
     }
 
     /// <summary>

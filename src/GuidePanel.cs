@@ -33,12 +33,12 @@ public class GuidePanel : MonoBehaviour
         HideHand();
     }
 
-    public void ShowWithContext(int step, Sprite guideSprite, string text, string text1 = null, bool isSkillActive = false)
+    public void ShowWithContext(int step, Sprite guideSprite, string text, string title = null, bool isSkillActive = false)
     {
         HideHand();
-        if (text1 != null)
+        if (title != null)
         {
-            msgText1.text = text1;
+            msgText1.text = title;
         }
         else
         {

@@ -3,5 +3,5 @@ public interface IWebImageLoading<T>
     /// <summary>
     /// T is unconstrained, so the argument need not be a Sprite.
     /// </summary>
-    void OnLoadComplete(T sprite);
+    void OnLoadComplete(T image);
 }

@@ -17,24 +17,24 @@ public class MainGiftQueue : Singleton<MainGiftQueue>
         CheckGiftTaskEvent = new GameEvent<Dictionary<RewardType, int>>();
     }
     
-    public void AppendGiftTask(RewardItem v)
+    public void AppendGiftTask(RewardItem rewardItem)
     {
-        if (giftEffects.ContainsKey(v.rewardType))
+        if (giftEffects.ContainsKey(rewardItem.rewardType))
         {
             // Counts add up, e.g. 50 coins then 30 coins queue one Coin task of 80.
-            giftEffects[v.rewardType] += v.count;
+            giftEffects[rewardItem.rewardType] += rewardItem.count;
         }
         else
         {
-            giftEffects.Add(v.rewardType, v.count);
+            giftEffects.Add(rewardItem.rewardType, rewardItem.count);
         }
     }
     
-    public void RemoveGiftTask(RewardType v)
+    public void RemoveGiftTask(RewardType rewardType)
     {
-        if (giftEffects.ContainsKey(v))
+        if (giftEffects.ContainsKey(rewardType))
         {
-            giftEffects.Remove(v);
+            giftEffects.Remove(rewardType);
         }
     }
     
@@ -49,9 +49,9 @@ public class MainGiftQueue : Singleton<MainGiftQueue>
         return giftEffects.Count > 0;
     }
 
-    public bool IsHasKey(out int key)
+    public bool IsHasKey(out int keyCount)
     {
-        key = 0;
-        return  giftEffects.TryGetValue(RewardType.Key, out key);
+        keyCount = 0;
+        return  giftEffects.TryGetValue(RewardType.Key, out keyCount);
     }
 }

@@ -259,7 +259,7 @@ public class TicketManager
         {
             var localGifts = PlayerPrefs.GetString("local_gifts");
             var giftArray = string.IsNullOrEmpty(localGifts) ? new SimpleJSON.JSONArray() : SimpleJSON.JSONNode.Parse(localGifts).AsArray;
-            giftArray.Add(GiftItem.ParseObjectToString(gift));
+            giftArray.Add(GiftItem.ConvertToJson(gift));
             PlayerPrefs.SetString("local_gifts", giftArray.ToString());
         });
     }

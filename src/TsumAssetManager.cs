@@ -22,9 +22,9 @@ public class TsumAssetManager : MonoSingleton<TsumAssetManager>
 
     private Dictionary<int, TsumAssetData> tsumAssetDictionary;
 
-    public bool TryGetValue(int type, out TsumAssetData tsumAssetData)
+    public bool TryGetValue(int id, out TsumAssetData tsumAssetData)
     {
-        return tsumAssetDictionary.TryGetValue(type, out tsumAssetData);
+        return tsumAssetDictionary.TryGetValue(id, out tsumAssetData);
     }
 
     protected override void Awake()

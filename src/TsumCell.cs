@@ -121,9 +121,9 @@ public class TsumCell : MonoBehaviour
         });
     }
 
-    public void Selected(bool v)
+    public void Selected(bool isSelected)
     {
-        frameBg.sprite = v ? selectedSprite : unSelectedSprite;
+        frameBg.sprite = isSelected ? selectedSprite : unSelectedSprite;
     }
 
     /// <summary>

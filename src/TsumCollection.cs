@@ -246,7 +246,7 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         collectedCharacters = CharacterCollection.Instance.CollectedCharacters.Clone();
 
         //Load UnCollected datas
-        foreach (var item in CharacterDatabase.Instance.GetGetCharacterInfos())
+        foreach (var item in CharacterDatabase.Instance.GetCharacterInfos())
         {
             if (collectedCharacters.Find(x => x.ID == item.Value.ID) == null)
             {

@@ -36,8 +36,8 @@ public class WebRawImage : RawImage, IWebImageLoading<Texture2D>
         }
     }
 
-    public void OnLoadComplete(Texture2D sprite)
+    public void OnLoadComplete(Texture2D image)
     {
-        texture = sprite;
+        texture = image;
     }
 }

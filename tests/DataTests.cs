@@ -265,7 +265,7 @@ public class DataTests : TestGame
         Assert.True(gifts.CanSendHeart("b"));
 
         int now = TimeUtil.GetCurrentUnixTimeStamp();
-        PlayerPrefs.SetString(GiftManager.PrefsKeyPrefix, "[{\"i\":\"a\",\"t\":" + (now - GiftManager.TimeLimit) + "},{\"i\":\"b\",\"t\":" + (now - GiftManager.TimeLimit - 1) + "}]");
+        PlayerPrefs.SetString(GiftManager.PrefsKey, "[{\"i\":\"a\",\"t\":" + (now - GiftManager.TimeLimit) + "},{\"i\":\"b\",\"t\":" + (now - GiftManager.TimeLimit - 1) + "}]");
         FreshSingletons();
         Assert.False(GiftManager.Instance.CanSendHeart("a"));
         Assert.True(GiftManager.Instance.CanSendHeart("b"));
