@@ -15,7 +15,7 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
 
     private const int pageItemCount = 6;
 
-    private List<Character> collectedCharacters;
+    private List<Character> characters;
     private List<Character> unCollectedCharacters;
 
     private List<TsumCell> tsumcells;
@@ -53,13 +53,13 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
     #endregion
 
     private RectTransform cell;
-    private float? x;
+    private float? contentTargetX;
 
     public void Init(System.Action<TsumCell, Character> selectTsumEvent)
     {
         int index = CharacterCollection.Instance.GetCurrentCharacterIndex();
         index = index == -1 ? 0 : index;
-        page = index / 6;
+        page = index / pageItemCount;
 
         this.selectTsumEvent = selectTsumEvent;
         TsumCellFrames = new List<TsumCellFrame>();
@@ -72,7 +72,7 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         if (content.childCount > 0)
         {
             content.anchoredPosition = new Vector2 (-((content.GetChild(0).GetComponent<RectTransform>().sizeDelta.x + layoutGroup.spacing) * page), content.anchoredPosition.y);
-            x = content.anchoredPosition.x;
+            contentTargetX = content.anchoredPosition.x;
         }
 
         CharacterCollection.Instance.CharacterSkillUpgradedEvent.AddListener(SingleRefresh);
@@ -90,7 +90,7 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
     private void LoadCell()
     {
         //所有頁數量
-        totalPage = (collectedCharacters.Count / pageItemCount) + ((collectedCharacters.Count % pageItemCount) > 0 ? 1 : 0);
+        totalPage = (characters.Count / pageItemCount) + ((characters.Count % pageItemCount) > 0 ? 1 : 0);
 
         for (int i = 0; i < totalPage; i++) //iterate page amount
         {
@@ -115,13 +115,13 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
 
     private void SetFrameData(TsumCellFrame frame, int page)
     {
-        Character[] c = new Character[6];
-        int length = (page == totalPage - 1) ? collectedCharacters.Count - page * 6 : 6;
-        collectedCharacters.CopyTo(page * 6, c, 0, length);
+        Character[] pageCharacters = new Character[pageItemCount];
+        int length = (page == totalPage - 1) ? characters.Count - page * pageItemCount : pageItemCount;
+        characters.CopyTo(page * pageItemCount, pageCharacters, 0, length);
 
         frame.Init(new TsumCellFrameData
         {
-            characters = c,
+            characters = pageCharacters,
             createEvent = CreateCell,
             selectTsumEvent = selectTsumEvent,
             recycleTsumEvent = FrameRecycleEvent
@@ -186,29 +186,29 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         tsumCell.gameObject.SetActive(false);
     }
 
-    private void TryRecycleAndCreate(int v)
+    private void TryRecycleAndCreate(int direction)
     {
-        if (v == 1)
+        if (direction == 1)
         {
             OnRecycleAndCreate(page - 2, page + 1);
         }
-        else if (v == -1)
+        else if (direction == -1)
         {
             OnRecycleAndCreate(page + 2, page - 1);
         }
     }
 
-    private void OnRecycleAndCreate(int v1, int v2)
+    private void OnRecycleAndCreate(int recyclePage, int createPage)
     {
         //Recycle
-        int validatePage = v1;
+        int validatePage = recyclePage;
         if (CustomUtil.InBetween(validatePage, 0, TsumCellFrames.Count))
         {
             TsumCellFrames[validatePage].Recycle();
         }
 
         //Create
-        validatePage = v2;
+        validatePage = createPage;
         if (CustomUtil.InBetween(validatePage, 0, TsumCellFrames.Count))
         {
             TsumCellFrames[validatePage].LoadCells();
@@ -242,16 +242,16 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
 
     private void LoadCharacterData()
     {
-        collectedCharacters = new List<Character>();
-        collectedCharacters = CharacterCollection.Instance.CollectedCharacters.Clone();
+        characters = new List<Character>();
+        characters = CharacterCollection.Instance.CollectedCharacters.Clone();
 
         //Load UnCollected datas
         foreach (var item in CharacterDatabase.Instance.GetCharacterInfos())
         {
-            if (collectedCharacters.Find(x => x.ID == item.Value.ID) == null)
+            if (characters.Find(x => x.ID == item.Value.ID) == null)
             {
                 Character character = new Character(item.Value.ID);
-                collectedCharacters.Add(character);
+                characters.Add(character);
             }
         }
     }
@@ -328,13 +328,13 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
     /// <summary>
     /// 外部做的移動，透過這個function來執行
     /// </summary>
-    /// <param name="v">-1前一頁 1下一頁</param>
-    private void DoAnchorMove(int v,bool isOnce = false)
+    /// <param name="direction">-1前一頁 1下一頁</param>
+    private void DoAnchorMove(int direction,bool isOnce = false)
     {
-        x = x == null ? beginX : x;
-        float d = Cell.sizeDelta.x + layoutGroup.spacing;
-        float targetX = LimitValue(x.Value + (d * v));
-        x = targetX;
+        contentTargetX = contentTargetX == null ? beginX : contentTargetX;
+        float pageWidth = Cell.sizeDelta.x + layoutGroup.spacing;
+        float targetX = LimitValue(contentTargetX.Value + (pageWidth * direction));
+        contentTargetX = targetX;
         if (isOnce)
         {
             content.anchoredPosition = new Vector2(targetX, content.anchoredPosition.y);
@@ -344,15 +344,15 @@ public class TsumCollection : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
             content.DOKill();
             content.DOAnchorPosX(targetX, 0.3f).OnComplete(()=> { });
         }
-        v = -v;
-        if (CustomUtil.InBetween(page + v, 0, dots.Count))
+        direction = -direction;
+        if (CustomUtil.InBetween(page + direction, 0, dots.Count))
         {
             dots[page].sprite = unSelectDot;
-            page += v;
+            page += direction;
             dots[page].sprite = selectDot;
         }
 
-        TryRecycleAndCreate(v);
+        TryRecycleAndCreate(direction);
     }
         private float LimitValue(float v)
     {
