@@ -33,13 +33,13 @@ public class CoinFireworksAnim : MonoBehaviour
         UnityUtil.SetAlpha(_coinSprite, 0);
 
         //随机移动
-        var distance = UnityEngine.Random.Range(-0.5f, 0.5f);
+        var offsetX = UnityEngine.Random.Range(-0.5f, 0.5f);
         // Offset is up to 0.5 either side and up to 0.5 upward from the start point.
         var height = UnityEngine.Random.Range(0f, 0.5f);
         var duration = 0.5f;
         var jumpPower = 0.5f;
         
-        Vector3 jumpPosition = from + new Vector2(distance, height);
+        Vector3 jumpPosition = from + new Vector2(offsetX, height);
         
         sequence = DOTween.Sequence();
 

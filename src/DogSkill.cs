@@ -8,10 +8,10 @@ public class DogSkill : TsumSkillColliderSelect
     /// </summary>
     protected override void SetConfig()
     {
-        float initValue = skillValue / tsumSkillColliderArray.Length;
+        float radiusStep = skillValue / tsumSkillColliderArray.Length;
         for (int i = 0; i < tsumSkillColliderArray.Length; i++)
         {
-            tsumSkillColliderArray[i].SetCircleRadius(initValue * (i + 1));
+            tsumSkillColliderArray[i].SetCircleRadius(radiusStep * (i + 1));
         }
     }
 

@@ -27,10 +27,10 @@ public class FeverTitleAnim : MonoBehaviour
     private void Init()
     {
         gameObject.SetActive(true);
-        foreach (var i in feverTitle)
+        foreach (var letter in feverTitle)
         {
-            UnityUtil.SetAlpha(i, 0);
-            i.transform.localScale = Vector3.one * 0.3f;
+            UnityUtil.SetAlpha(letter, 0);
+            letter.transform.localScale = Vector3.one * 0.3f;
         }
     }
 
@@ -41,7 +41,7 @@ public class FeverTitleAnim : MonoBehaviour
         Timer.Schedule(index * 0.1f, () =>
         {
             var sequence = DOTween.Sequence();
-            sequence.Append(item.transform.DOScale(1.3f, 0.15f))
+            sequence.Append(item.transform.DOScale(1.3f, during))
                 .Join(item.DOFade(0.5f, during))
                 .Append(item.DOFade(0.15f, during))
                 .Join(item.transform.DOScale(0.6f, during))

@@ -10,10 +10,10 @@ public static class FirebaseAnalyticsUtil
     {
         // With no args the name is used verbatim, so a literal containing braces is never run
         // through string.Format.
-        string str = args.Length > 0 ? string.Format(eventOrFormat, args) : eventOrFormat;
+        string eventName = args.Length > 0 ? string.Format(eventOrFormat, args) : eventOrFormat;
         SimpleJSON.JSONObject jSONObject = new SimpleJSON.JSONObject();
         // Each event carries only the player's level order under "info".
         jSONObject.Add("info", string.Format("{0}", AccountRecord.Instance.LevelOrder));
-        PlatformUtils.ReportEventByFireBase(str, jSONObject.ToString());
+        PlatformUtils.ReportEventByFireBase(eventName, jSONObject.ToString());
     }
 }

@@ -57,7 +57,7 @@ public class TsumGroup : MonoBehaviour {
         //监听最终技能
         GameEvents.FinalSkillSelectEvent.AddListener(FinalSkillReward);
         //监听更新技能进度
-        ScoreManager.UpdateTsumProgressEvent.AddListener(UpdateTsumProgressEvent);
+        ScoreManager.UpdateTsumProgressEvent.AddListener(OnTsumProgressUpdated);
         //引导技能
         GameEvents.GuideStartTsumSkill.AddListener(OnSkillClick);
     }
@@ -69,10 +69,10 @@ public class TsumGroup : MonoBehaviour {
         progressImg.fillAmount = 0f;
         bornScale = tsumImg.transform.localScale.x;
         microcosm_2_bronScale = microcosm_2.transform.localScale.x;
-        int index = ScoreManager.Instance.GetScoreInfo().blockId;
+        int blockId = ScoreManager.Instance.GetScoreInfo().blockId;
         TsumAssetData assetData;
 
-        if (MonoSingleton<TsumAssetManager>.Instance.TryGetValue(index, out assetData)) {
+        if (MonoSingleton<TsumAssetManager>.Instance.TryGetValue(blockId, out assetData)) {
             tsumImg.sprite = assetData.sprite;
             microcosm.sprite = assetData.sprite;
 
@@ -91,11 +91,11 @@ public class TsumGroup : MonoBehaviour {
     private void OnDestroy() {
         GameEvents.GameOver.RemoveListener(OnGameOver);
         GameEvents.FinalSkillSelectEvent.RemoveListener(FinalSkillReward);
-        ScoreManager.UpdateTsumProgressEvent.RemoveListener(UpdateTsumProgressEvent);
+        ScoreManager.UpdateTsumProgressEvent.RemoveListener(OnTsumProgressUpdated);
         GameEvents.GuideStartTsumSkill.RemoveListener(OnSkillClick);
     }
 
-    void UpdateTsumProgressEvent(int progress) {
+    void OnTsumProgressUpdated(int progress) {
         this.progress = progress;
         // Fill is only updated up to totalProgress, so overshooting progress leaves the ring at 1;
         // totalProgress of zero would divide by zero, so ActivateCount is expected to be positive.
@@ -214,13 +214,13 @@ public class TsumGroup : MonoBehaviour {
     void ShowTsumAnimation() {
         // Uses the prefab from the TsumAssetData lookup in Init; if that lookup failed the prefab
         // field stays unset.
-        var tmsAni = Instantiate(tsumSkillAnimationPrefab, canvas.transform);
-        if (null != tmsAni) {
-            tmsAni.blockId = ScoreManager.Instance.GetScoreInfo().blockId;
-            tmsAni.skillLevel = CharacterCollection.Instance.CurrentCharacter.SkillLevel;
-            tmsAni.skillValue = CharacterCollection.Instance.CurrentCharacter.SkillValue;
-            tmsAni.transform.position = Vector3.zero;
-            tmsAni.StartSkill();
+        var tsumSkillAnimation = Instantiate(tsumSkillAnimationPrefab, canvas.transform);
+        if (null != tsumSkillAnimation) {
+            tsumSkillAnimation.blockId = ScoreManager.Instance.GetScoreInfo().blockId;
+            tsumSkillAnimation.skillLevel = CharacterCollection.Instance.CurrentCharacter.SkillLevel;
+            tsumSkillAnimation.skillValue = CharacterCollection.Instance.CurrentCharacter.SkillValue;
+            tsumSkillAnimation.transform.position = Vector3.zero;
+            tsumSkillAnimation.StartSkill();
         }
         //播放技能声音
         SoundManager.SkillEnterSound(this);
@@ -267,10 +267,10 @@ public class TsumGroup : MonoBehaviour {
     /// last shown character. Example: with 4 characters index runs 0..9, ending on list[9 % 4] =
     /// list[1]. An empty list would fail on the modulo.
     /// </summary>
-    IEnumerator FinalSkillSelectBlock(List<Character> temp, Action<int, Action> onComplete) {
+    IEnumerator FinalSkillSelectBlock(List<Character> characters, Action<int, Action> onComplete) {
         int index = -1;
         //直接把微缩星球放在这里，不动其位置。
-        List<Character> list = temp.Clone();
+        List<Character> list = characters.Clone();
         list.Shuffle();
         WaitForSeconds seconds = new WaitForSeconds(0.1f);
         for (int i = 0; i < 10; i++) {

@@ -50,9 +50,9 @@ public class TsumSkillEventBridge : MonoBehaviour
     {
         if (tsumSkillAnimation is TsumSkillColliderSelect)
         {
-            var tsumSkillColliderScan = tsumSkillAnimation as TsumSkillColliderSelect;
+            var tsumSkillColliderSelect = tsumSkillAnimation as TsumSkillColliderSelect;
             // Unlike the scan methods, this selects immediately.
-            tsumSkillColliderScan.ColliderSelectBlockAll();
+            tsumSkillColliderSelect.ColliderSelectBlockAll();
         }
     }
 
@@ -64,8 +64,8 @@ public class TsumSkillEventBridge : MonoBehaviour
     {
         if (tsumSkillAnimation is TsumSkillColliderSelect)
         {
-            var tsumSkillColliderScan = tsumSkillAnimation as TsumSkillColliderSelect;
-            tsumSkillColliderScan.ColliderSelectBlockIndex(index);
+            var tsumSkillColliderSelect = tsumSkillAnimation as TsumSkillColliderSelect;
+            tsumSkillColliderSelect.ColliderSelectBlockIndex(index);
         }
     }
 
@@ -74,8 +74,8 @@ public class TsumSkillEventBridge : MonoBehaviour
     {
         if (tsumSkillAnimation is TsumSkillRandomSelect)
         {
-            var tsumSkillColliderScan = tsumSkillAnimation as TsumSkillRandomSelect;
-            tsumSkillColliderScan.RandomSelectBlockAll();
+            var tsumSkillRandomSelect = tsumSkillAnimation as TsumSkillRandomSelect;
+            tsumSkillRandomSelect.RandomSelectBlockAll();
         }
     }
 
@@ -83,8 +83,8 @@ public class TsumSkillEventBridge : MonoBehaviour
     {
         if (tsumSkillAnimation is TsumSkillRandomSelect)
         {
-            var tsumSkillColliderScan = tsumSkillAnimation as TsumSkillRandomSelect;
-            tsumSkillColliderScan.RandomSelectBlockIndex(index);
+            var tsumSkillRandomSelect = tsumSkillAnimation as TsumSkillRandomSelect;
+            tsumSkillRandomSelect.RandomSelectBlockIndex(index);
         }
     }
 
@@ -92,8 +92,8 @@ public class TsumSkillEventBridge : MonoBehaviour
     {
         if (tsumSkillAnimation is TsumSkillPositionSelect)
         {
-            var tsumSkillColliderScan = tsumSkillAnimation as TsumSkillPositionSelect;
-            tsumSkillColliderScan.PositionSelectBlockAll();
+            var tsumSkillPositionSelect = tsumSkillAnimation as TsumSkillPositionSelect;
+            tsumSkillPositionSelect.PositionSelectBlockAll();
         }
     }
 
@@ -101,8 +101,8 @@ public class TsumSkillEventBridge : MonoBehaviour
     {
         if (tsumSkillAnimation is TsumSkillPositionSelect)
         {
-            var tsumSkillColliderScan = tsumSkillAnimation as TsumSkillPositionSelect;
-            tsumSkillColliderScan.PositionSelectBlockIndex(index);
+            var tsumSkillPositionSelect = tsumSkillAnimation as TsumSkillPositionSelect;
+            tsumSkillPositionSelect.PositionSelectBlockIndex(index);
         }
     }
 }
