@@ -15,8 +15,8 @@ public class BubbleGenLights : MonoBehaviour
         var prefab = Resources.Load<BubbleGenLights>("Prefabs/Effects/BubbleGenLight");
         // Each call makes its own instance from the prefab, and that instance destroys itself when
         // the animation ends.
-        var obj = GameObject.Instantiate(prefab, parent);
-        obj.PlayAnim(onComplete);
+        var lights = GameObject.Instantiate(prefab, parent);
+        lights.PlayAnim(onComplete);
     }
 
     private void PlayAnim(System.Action onComplete)

@@ -77,10 +77,9 @@ public class ConnectionText : MonoBehaviour {
         } else if(pos.x < -4) {
             angle = UnityEngine.Random.Range(0f, 90f);
         }
-        var hu  = angle * Math.PI / 180;
-        var x = pos.x + r * Math.Cos(hu);
-        var y = pos.y + r * Math.Sin(hu);
-        var z = 0;
-        return new Vector3((float)x,(float)y,(float)z);
+        var radians  = angle * Math.PI / 180;
+        var x = pos.x + r * Math.Cos(radians);
+        var y = pos.y + r * Math.Sin(radians);
+        return new Vector3((float)x,(float)y,0f);
     }
 }

@@ -16,11 +16,11 @@ public class DolleyGhostEffect : MonoBehaviour
 
     public static void Show(Transform parent, Vector2 position, Action<List<Block>> onAction)
     {
-        var obj = GameObject.Instantiate(Resources.Load<DolleyGhostEffect>("Prefabs/Effects/DolleyGhostEffect"), parent);
+        var ghost = GameObject.Instantiate(Resources.Load<DolleyGhostEffect>("Prefabs/Effects/DolleyGhostEffect"), parent);
         // The skill value is used as the search radius and replaces the default of 1.5.
-        obj.circleRadius = CharacterCollection.Instance.CurrentCharacter.SkillValue;
-        obj.transform.position = position;
-        obj.onAction = onAction;
+        ghost.circleRadius = CharacterCollection.Instance.CurrentCharacter.SkillValue;
+        ghost.transform.position = position;
+        ghost.onAction = onAction;
     }
 
     private void Start()

@@ -84,15 +84,15 @@ public class ExplodeEffects : MonoBehaviour
         // The key carries the prefab index so instances of the two prefabs never mix in the pool.
         string identifier = $"boom_{effectPrefabIndex}";
 
-        GameObject downEffectPrefab = memoryCache.PopCache(identifier);
-        if (downEffectPrefab == null)
+        GameObject boomEffect = memoryCache.PopCache(identifier);
+        if (boomEffect == null)
         {
-            downEffectPrefab = Instantiate(effectPrefab[effectPrefabIndex], transform);
+            boomEffect = Instantiate(effectPrefab[effectPrefabIndex], transform);
         }      
-        downEffectPrefab.transform.position = position;
-        ParticleSystem particleSystem = downEffectPrefab.GetComponent<ParticleSystem>();
+        boomEffect.transform.position = position;
+        ParticleSystem particleSystem = boomEffect.GetComponent<ParticleSystem>();
         particleSystem.Play();
-        Animator tsumFireworksAnim = downEffectPrefab.GetComponent<Animator>();
+        Animator tsumFireworksAnim = boomEffect.GetComponent<Animator>();
         if (isShowFireworks && tsumFireworksAnim != null)
         {
             tsumFireworksAnim.SetTrigger("Start");
@@ -103,7 +103,7 @@ public class ExplodeEffects : MonoBehaviour
             {
                 particleSystem.Stop();
             }
-            memoryCache.SaveCache(identifier, downEffectPrefab);
+            memoryCache.SaveCache(identifier, boomEffect);
         }, this);
     }
 
@@ -115,7 +115,7 @@ public class ExplodeEffects : MonoBehaviour
         GameObject effect = Instantiate(bigEffectPrefab, transform);
         effect.transform.position = position;
         effect.GetComponent<ParticleSystem>().Play();
-        Destroy(effect.gameObject, 1.0f);
+        Destroy(effect, 1.0f);
     }
     
     private void ShowLastOneEffect(Vector3 position)
@@ -123,7 +123,7 @@ public class ExplodeEffects : MonoBehaviour
         GameObject effect = Instantiate(lastEffectPrefab, transform);
         effect.transform.position = position;
         effect.GetComponent<ParticleSystem>().Play();
-        Destroy(effect.gameObject, 1.0f);
+        Destroy(effect, 1.0f);
     }
 
     public void ShowCircleLight(Vector3 position)
@@ -131,7 +131,7 @@ public class ExplodeEffects : MonoBehaviour
         GameObject effect = Instantiate(circleLightEffectPrefab, transform);
         effect.transform.position = position;
         effect.GetComponent<ParticleSystem>().Play();
-        Destroy(effect.gameObject, 1.0f);
+        Destroy(effect, 1.0f);
     }
 
     public void ShowFireworks(Vector3 from, Vector3 to)
@@ -155,7 +155,7 @@ public class ExplodeEffects : MonoBehaviour
         });
     }
 
-    public void ShowFloatingTsum(Quaternion rotation, Vector3 from, Vector3 to, Sprite blockSprite, System.Action onComplete)
+    public void ShowFloatingTsum(Quaternion rotation, Vector3 from, Vector3 to, Sprite blockSprite, Action onComplete)
     {
         GameObject block = memoryCache.PopCache("tsum");
       
@@ -201,7 +201,7 @@ public class ExplodeEffects : MonoBehaviour
         if (effect == null) {
             return Instantiate(addSecPrefab);
         } else {
-            effect.gameObject.SetActive(true);
+            effect.SetActive(true);
             return effect.GetComponent<AddSecEffect>();
         }
         
@@ -210,12 +210,12 @@ public class ExplodeEffects : MonoBehaviour
     public CoinFireworksAnim ShowCoinFireworks()
     {
         CoinFireworksAnim effect = null;
-        GameObject notPointObj = memoryCache.PopCache("coinFireworks");
-        if (notPointObj == null)
+        GameObject pooledObject = memoryCache.PopCache("coinFireworks");
+        if (pooledObject == null)
         effect = Instantiate(coinFireworksPrefab);         
          else {
-            notPointObj.gameObject.SetActive(true);
-            effect = notPointObj.GetComponent<CoinFireworksAnim>();
+            pooledObject.SetActive(true);
+            effect = pooledObject.GetComponent<CoinFireworksAnim>();
         }     
         
         if (effect != null) {

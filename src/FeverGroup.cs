@@ -19,7 +19,7 @@ public class FeverGroup : MonoBehaviour
     /// <summary>
     /// Drain per frame, so the drain speed depends on frame rate.
     /// </summary>
-    const float diminishingDuration = 0.01f;
+    const float drainPerFrame = 0.01f;
 
     float hightLightTime = GameData.feverHightLightTime;
 
@@ -56,11 +56,11 @@ public class FeverGroup : MonoBehaviour
 
     void Update()
     {
-        if (progress > diminishingDuration && !isFull && !isEnd)
+        if (progress > drainPerFrame && !isFull && !isEnd)
         {
             // Draining stops while full or after game over, and never pushes progress below the
             // step size.
-            UpdatePorgressFillAmount(progress -= diminishingDuration);
+            UpdatePorgressFillAmount(progress -= drainPerFrame);
         }
     }
 

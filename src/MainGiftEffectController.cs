@@ -40,9 +40,9 @@ public class MainGiftEffectController : MonoBehaviour
         if (Singleton<MainGiftQueue>.Instance.CheckIsHasTask())
         {
             raycaster.enabled = false;
-            if (Singleton<MainGiftQueue>.Instance.IsHasKey(out var value))
+            if (Singleton<MainGiftQueue>.Instance.IsHasKey(out var keyCount))
             {
-                GameEvents.KeyAnimationEnter.Invoke(value);
+                GameEvents.KeyAnimationEnter.Invoke(keyCount);
             }
         }
 
@@ -75,22 +75,22 @@ public class MainGiftEffectController : MonoBehaviour
         ShowFirework(keyFirework, keyBornPos.position, keyFireworkTarget.position, onCompleted);
     }
     
-    private void ShowFirework(Transform obj, Vector3 form, Vector3 to, Action onCompleted, float moveDuration = 0.75f)
+    private void ShowFirework(Transform firework, Vector3 form, Vector3 to, Action onCompleted, float moveDuration = 0.75f)
     {
         SoundManager.FinishCollectSound();
 
-        obj.transform.position = form;
-        obj.gameObject.SetActive(true);
+        firework.transform.position = form;
+        firework.gameObject.SetActive(true);
         
-        Vector3[] waypoints = { obj.position, to };
-        obj.DOPath(waypoints, moveDuration)
+        Vector3[] waypoints = { firework.position, to };
+        firework.DOPath(waypoints, moveDuration)
             .SetEase(Ease.Linear)
             .OnComplete(() =>
             {
                 // Balance is credited only when the flight lands, so the counter updates in time
                 // with the effect.
                 onCompleted?.Invoke();
-                obj.gameObject.SetActive(false);
+                firework.gameObject.SetActive(false);
             });
     }
 
@@ -113,9 +113,9 @@ public class MainGiftEffectController : MonoBehaviour
         }
     }
 
-    private void PerformGiftTask(RewardType v, int count)
+    private void PerformGiftTask(RewardType rewardType, int count)
     {
-        switch (v)
+        switch (rewardType)
         {
             case RewardType.Coin :
                 PlayCoinEffect(() =>
@@ -141,7 +141,7 @@ public class MainGiftEffectController : MonoBehaviour
         }
         // Removed immediately, which is what lets StartTask take First() each iteration to reach
         // the next entry.
-        Singleton<MainGiftQueue>.Instance.RemoveGiftTask(v);
+        Singleton<MainGiftQueue>.Instance.RemoveGiftTask(rewardType);
     }
 
     private IEnumerator StartTask(Dictionary<RewardType, int> giftEffects, int length)

@@ -9,8 +9,8 @@ public class MummyGenLights : MonoBehaviour
     public static void Show(Transform parent, System.Action onGenerate)
     {
         var prefab = Resources.Load<MummyGenLights>("Prefabs/Effects/MummyGenLight");
-        var obj = GameObject.Instantiate(prefab, parent);
-        obj.onGenerate = onGenerate;
+        var lights = GameObject.Instantiate(prefab, parent);
+        lights.onGenerate = onGenerate;
     }
 
     /// <summary>

@@ -26,9 +26,9 @@ public class PauseDialog : Dialog {
 	public Sprite soundOff;
 
 	public static PauseDialog ShowDialog (){
-		var obj = Instantiate(Resources.Load<PauseDialog>("Prefabs/Dialogs/PauseDialog"));
-		obj.Show ();
-		return obj;
+		var dialog = Instantiate(Resources.Load<PauseDialog>("Prefabs/Dialogs/PauseDialog"));
+		dialog.Show ();
+		return dialog;
 	}
 
 	public override void Show ()

@@ -22,9 +22,9 @@ public class RotateAnimation : MonoBehaviour
 
         // Uses real time so spinning is unaffected by timeScale; this value is seconds since the
         // last frame.
-        float currentSpeed = Time.realtimeSinceStartup - lastTime;
+        float elapsed = Time.realtimeSinceStartup - lastTime;
         // Speed is degrees per second; negative values turn the other way.
-        transform.Rotate(transform.forward * (currentSpeed * speed));
+        transform.Rotate(transform.forward * (elapsed * speed));
         lastTime = Time.realtimeSinceStartup;
     }
 

@@ -99,13 +99,13 @@ public class ScoreFireworksAnim : MonoBehaviour {
 		GetPraiseStr(scoreCount, scoreStr);
 
 		// FORMAT_SCORE has one placeholder, so the text is just scoreStr.
-		string text = string.Format(FORMAT_SCORE, scoreStr);
+		string scoreText = string.Format(FORMAT_SCORE, scoreStr);
 
         // Hidden until the sequence's first callback, so the one frame at the spawn point is never
         // seen.
         canvasGroup.alpha = 0;
-		textMesh.text = text;
-		textBg.text = text;
+		textMesh.text = scoreText;
+		textBg.text = scoreText;
 
 		//置中
 		this.text.GetComponent<RectTransform>().anchoredPosition = new Vector2(-22 * textBg.text.Length, 0);
@@ -115,11 +115,11 @@ public class ScoreFireworksAnim : MonoBehaviour {
 		var posFrom = new Vector2(from.x, from.y + 0.5f);
 		// Shifts the target right by a sixth of the text width in world units, e.g. a width of 300
 		// gives 300 / 6 / 100 = 0.5.
-		float height = textBg.GetComponent<RectTransform>().sizeDelta.x / 6f / 100f;
-		var posTo = new Vector2(to.x + height, to.y);
-		// Random.Range with int bounds excludes 2, so this is a coin flip between move types 1 and
-		// 2.
-		var particleMoveType = (ParticleMoveType)(UnityEngine.Random.Range(0, 2) == 1 ? 1 : 2);
+		float xOffset = textBg.GetComponent<RectTransform>().sizeDelta.x / 6f / 100f;
+		var posTo = new Vector2(to.x + xOffset, to.y);
+		// Random.Range with int bounds excludes 2, so this is a coin flip between LeftUpSmall and
+		// RightUpSmall.
+		var particleMoveType = UnityEngine.Random.Range(0, 2) == 1 ? ParticleMoveType.LeftUpSmall : ParticleMoveType.RightUpSmall;
 		var fromToPath = GetMovePath.GetDiamondMovePath(posFrom, posTo, particleMoveType).ToArray();
 
         var sequence = DOTween.Sequence();
