@@ -256,10 +256,10 @@ public class Block : MonoBehaviour {
     /// s.
     /// </summary>
     private float GetExplodeInterval() {
-        var deltaTime = 0.15f;
+        var interval = 0.15f;
         if (ScoreManager.Instance.GetScoreInfo().isFever)
-            deltaTime /= Singleton<GameplayRules>.Instance.FeverSpeed;
-        return deltaTime;
+            interval /= Singleton<GameplayRules>.Instance.FeverSpeed;
+        return interval;
     }
 
     public void PreExplode(Block _lastBlock) {
@@ -287,8 +287,6 @@ public class Block : MonoBehaviour {
             isSilentExplode = isSilentExplode,
         };
 
-        var tempIndex = index;
-
         // A big piece plays one burst per stored fly info, or 5 bursts if there are none, and only
         // the last burst shows fireworks.
         if (IsBigBlock) {
@@ -309,11 +307,11 @@ public class Block : MonoBehaviour {
                 }
                 DOTween.Sequence().Append(spriteRenderer.DOFade(0, GetExplodeInterval())).OnComplete(() => {
                     if (completion != null) {
-                        completion(this, blocks, tempIndex, explodeCount, scoreCount, isGenBubble, isBubbleExplode, isSkillExplode);
+                        completion(this, blocks, index, explodeCount, scoreCount, isGenBubble, isBubbleExplode, isSkillExplode);
                     }
                 });
                 if (lastBlock) {
-                    lastBlock.Explode(canvas, coinText, completion, blocks, tempIndex + 1, explodeCount, scoreCount, isGenBubble, isBubbleExplode, animCount, isFever, isSkillExplode, isSilentExplode);
+                    lastBlock.Explode(canvas, coinText, completion, blocks, index + 1, explodeCount, scoreCount, isGenBubble, isBubbleExplode, animCount, isFever, isSkillExplode, isSilentExplode);
                 }
             }
             else {
@@ -340,17 +338,17 @@ public class Block : MonoBehaviour {
                 }
                 // The last piece of a chain that turns into a bubble stays visible rather than
                 // fading out.
-                if (isGenBubble && tempIndex == blocks.Length - 1) {
+                if (isGenBubble && index == blocks.Length - 1) {
                 } else {
                     tween.Append(spriteRenderer.DOFade(0, GetExplodeInterval()));
                 }
                 tween.AppendCallback(() => {
                     if (lastBlock) {
-                        lastBlock.Explode(canvas, coinText, completion, blocks, tempIndex + 1, explodeCount, scoreCount, isGenBubble, isBubbleExplode, animCount, isFever, isSkillExplode, isSilentExplode);
+                        lastBlock.Explode(canvas, coinText, completion, blocks, index + 1, explodeCount, scoreCount, isGenBubble, isBubbleExplode, animCount, isFever, isSkillExplode, isSilentExplode);
                     }
                 }).OnComplete(() => {
                     if (completion != null) {
-                        completion(this, blocks, tempIndex, explodeCount, scoreCount, isGenBubble, isBubbleExplode, isSkillExplode);
+                        completion(this, blocks, index, explodeCount, scoreCount, isGenBubble, isBubbleExplode, isSkillExplode);
                     }
                 });
             }
@@ -360,11 +358,11 @@ public class Block : MonoBehaviour {
                 animCount++;
                 DOTween.Sequence().Append(spriteRenderer.DOFade(0, GetExplodeInterval())).OnComplete(() => {
                     if (completion != null) {
-                        completion(this, blocks, tempIndex, explodeCount, scoreCount, isGenBubble, isBubbleExplode, isSkillExplode);
+                        completion(this, blocks, index, explodeCount, scoreCount, isGenBubble, isBubbleExplode, isSkillExplode);
                     }
                 });
                 if (lastBlock) {
-                    lastBlock.Explode(canvas, coinText, completion, blocks, tempIndex + 1, explodeCount, scoreCount, isGenBubble, isBubbleExplode, animCount, isFever, isSkillExplode, isSilentExplode);
+                    lastBlock.Explode(canvas, coinText, completion, blocks, index + 1, explodeCount, scoreCount, isGenBubble, isBubbleExplode, animCount, isFever, isSkillExplode, isSilentExplode);
                 }
             }
             else {
@@ -373,17 +371,17 @@ public class Block : MonoBehaviour {
                     DoExplode(fireworksData);
                     animCount++;
                 });
-                if (isGenBubble && tempIndex == blocks.Length - 1) {
+                if (isGenBubble && index == blocks.Length - 1) {
                 } else {
                     tween.Append(spriteRenderer.DOFade(0, GetExplodeInterval()));
                 }
                 tween.AppendCallback(() => {
                     if (lastBlock) {
-                        lastBlock.Explode(canvas, coinText, completion, blocks, tempIndex + 1, explodeCount, scoreCount, isGenBubble, isBubbleExplode, animCount, isFever, isSkillExplode, isSilentExplode);
+                        lastBlock.Explode(canvas, coinText, completion, blocks, index + 1, explodeCount, scoreCount, isGenBubble, isBubbleExplode, animCount, isFever, isSkillExplode, isSilentExplode);
                     }
                 }).OnComplete(() => {
                     if (completion != null) {
-                        completion(this, blocks, tempIndex, explodeCount, scoreCount, isGenBubble, isBubbleExplode, isSkillExplode);
+                        completion(this, blocks, index, explodeCount, scoreCount, isGenBubble, isBubbleExplode, isSkillExplode);
                     }
                 });
             }
@@ -401,7 +399,6 @@ public class Block : MonoBehaviour {
                 CreateCoins(fireworksData);
             }
 
-            var e = GameEvents.BlockFlyEvent;
             BlockFlyInfo info;
             // A stored fly info, for example from the mummy effect, replaces the live snapshot, so
             // its position and reward come from the moment it was stored.
@@ -417,7 +414,7 @@ public class Block : MonoBehaviour {
             else {
                 info = blockFlyInfo;
             }
-            e.Invoke(info);
+            GameEvents.BlockFlyEvent.Invoke(info);
             //播放爆破音效
             PlayExplodeSound(fireworksData);
         }
@@ -441,14 +438,14 @@ public class Block : MonoBehaviour {
     }
 
     private void CreateCoins(ExplodeData fireworksData) {
-        var e = fireworksData.animCount;
+        var animCount = fireworksData.animCount;
         Action addConisEvent = null;
-        if (e == 3) {
+        if (animCount == 3) {
             var coins = Singleton<GameplayRules>.Instance.GetConnectCoins(fireworksData.scoreCount, fireworksData.isFever);
             addConisEvent = ScoreManager.Instance.AddCoins(coins);
         }
 
-        var count = Singleton<GameplayRules>.Instance.GetConnectSingleCoins(e, fireworksData.isFever);
+        var count = Singleton<GameplayRules>.Instance.GetConnectSingleCoins(animCount, fireworksData.isFever);
         ShowCoinFireworks(count, this, fireworksData.canvas, fireworksData.coinText.position, addConisEvent);
     }
 

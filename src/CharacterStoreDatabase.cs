@@ -23,15 +23,15 @@ public class CharacterStoreDatabase
     private void LoadConfig()
     {
         var boxNode = JSON.Parse(Resources.Load<TextAsset>("Config/characters_store").text)["normal_box"];
-        var array = boxNode["drop_rates"].AsArray;
+        var dropRates = boxNode["drop_rates"].AsArray;
         // Column count comes from the first row; each row is [character id, weight].
-        NormalBoxRates = new float[array.Count, array[0].Count];
-        for (int i = 0; i < array.Count; i++)
+        NormalBoxRates = new float[dropRates.Count, dropRates[0].Count];
+        for (int i = 0; i < dropRates.Count; i++)
         {
-            var ratestr = array[i].AsArray;
-            for (int j = 0; j < ratestr.Count; j++)
+            var row = dropRates[i].AsArray;
+            for (int j = 0; j < row.Count; j++)
             {
-                NormalBoxRates[i, j] = ratestr[j];
+                NormalBoxRates[i, j] = row[j];
             }
         }
     }

@@ -43,11 +43,11 @@ public class ProbabilityConfig
 
         for (int i = 0; i < jsonArray.Count; i++)
         {
-            JSONArray tmpArr = jsonArray[i].AsArray;
+            JSONArray row = jsonArray[i].AsArray;
 
-            for (int j = 0; j < tmpArr.Count; j++)
+            for (int j = 0; j < row.Count; j++)
             {
-                BubblesProbability[i, j] = (float)tmpArr[j];
+                BubblesProbability[i, j] = row[j];
             }
         }
 
@@ -57,11 +57,11 @@ public class ProbabilityConfig
 
         for (int i = 0; i < jsonArray.Count; i++)
         {
-            JSONArray tmpArr = jsonArray[i].AsArray;
+            JSONArray row = jsonArray[i].AsArray;
 
-            for (int j = 0; j < tmpArr.Count; j++)
+            for (int j = 0; j < row.Count; j++)
             {
-                BigTsumProbability[i, j] = (float)tmpArr[j];
+                BigTsumProbability[i, j] = row[j];
             }
         }
 
@@ -71,11 +71,11 @@ public class ProbabilityConfig
 
         for (int i = 0; i < jsonArray.Count; i++)
         {
-            JSONArray tmpArr = jsonArray[i].AsArray;
+            JSONArray row = jsonArray[i].AsArray;
 
-            for (int j = 0; j < tmpArr.Count; j++)
+            for (int j = 0; j < row.Count; j++)
             {
-                CoinMultipleProbability[i, j] = (float)tmpArr[j];
+                CoinMultipleProbability[i, j] = row[j];
             }
         }
     }
@@ -96,8 +96,8 @@ public class ProbabilityConfig
     /// <returns></returns>
     public ProbabilityTypes GetConnectionProbability(int count)
     {
-        float[] tmpArr = GetTargetProbLine(BubblesProbability, count);
-        int bubbleType = RandomBubbleType(tmpArr);
+        float[] probLine = GetTargetProbLine(BubblesProbability, count);
+        int bubbleType = RandomBubbleType(probLine);
 
         // Indexes 5 and up mean a big piece, and they carry that column's weight. Lower indexes
         // cast directly to BubbleType.
@@ -105,7 +105,7 @@ public class ProbabilityConfig
         {
             return new ProbabilityTypes()
             {
-                BigTsumProbability = tmpArr[bubbleType],
+                BigTsumProbability = probLine[bubbleType],
             };
         }
         else
@@ -201,7 +201,7 @@ public class ProbabilityConfig
             total += prob;
         }
 
-        float random = UnityEngine.Random.Range(0f, total);
+        float random = Random.Range(0f, total);
         float current = 0;
         int index = 0;
 
