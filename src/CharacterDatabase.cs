@@ -60,8 +60,7 @@ public class CharacterDatabase
         CharacterUpgradeStages = new List<CharacterUpgradeStage>();
         for (int i = 0; i < upgrades.Count; i++)
         {
-            var item = upgrades[i];
-            CharacterUpgradeStages.Add(CharacterUpgradeStage.Parse(item));
+            CharacterUpgradeStages.Add(CharacterUpgradeStage.Parse(upgrades[i]));
         }
     }
 }

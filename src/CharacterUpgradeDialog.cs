@@ -35,7 +35,7 @@ public class CharacterUpgradeDialog : Dialog<CharacterUpgradeDialogContext>
 
     private void LoadTsumItems()
     {
-        List<CollectTsumItem> temp = new List<CollectTsumItem>();
+        List<CollectTsumItem> items = new List<CollectTsumItem>();
         var characters = GameSession.CurrentSession.Characters;
         var characterAndScore = dialogContext.scoreInfo.characters;
 
@@ -52,7 +52,7 @@ public class CharacterUpgradeDialog : Dialog<CharacterUpgradeDialogContext>
             var item = Instantiate(collectTsumPrefab, panel.transform);
             // Staggers each item's entrance by 0.1 s.
             item.Init(characters[i], (i + 1) * 0.1f, score);
-            temp.Add(item);
+            items.Add(item);
         }
 
         // Data is saved before the items refresh, so UpdateData at 1 s reads the new values.
@@ -60,7 +60,7 @@ public class CharacterUpgradeDialog : Dialog<CharacterUpgradeDialogContext>
 
         Timer.Schedule(1, () =>
         {
-            temp.ForEach(x => { x.UpdateData(); });
+            items.ForEach(x => { x.UpdateData(); });
         }, this);
 
         // Closes itself after 3 s; completeEvent runs once the close finishes.

@@ -19,8 +19,7 @@ public class CoinsText : MonoBehaviour {
     public void UpdateText(int v)
     {
         DOTween.To(value => {
-            double c = Math.Floor(value);
-            coinsText.text = CustomUtil.ThousandSystem(c);
+            coinsText.text = CustomUtil.ThousandSystem(Math.Floor(value));
         }, coins, v, 0.4f).SetUpdate(true);
         coins = v;
     }

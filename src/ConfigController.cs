@@ -49,11 +49,11 @@ public class ConfigController : MonoBehaviour
         JSONNode node = GetTrigger("level_time");
         if (node != null)
         {
-            int v = node.AsInt;
+            int levelTime = node.AsInt;
             // Values of 30 or less are treated as unset, e.g. 30 gives 120 and 45 gives 45.
-            if (v > 30)
+            if (levelTime > 30)
             {
-                return v;
+                return levelTime;
             }
         }
 
@@ -65,11 +65,11 @@ public class ConfigController : MonoBehaviour
         JSONNode node = GetTrigger("punish_time");
         if (node != null)
         {
-            int v = node.AsInt;
+            int punishTime = node.AsInt;
             // Zero or negative falls back to 30.
-            if (v > 0)
+            if (punishTime > 0)
             {
-                return v;
+                return punishTime;
             }
         }
 

@@ -14,7 +14,7 @@ public class ExpSetter : MonoBehaviour
 
     private void Start()
     {
-        levelText.text = string.Format("{0}",AccountRecord.Instance.LevelIndex + 1);
+        levelText.text = string.Format("{0}",AccountRecord.Instance.LevelOrder);
         expText.text = string.Format("{0}%", AccountRecord.Instance.ExpPer);
         // The bar is slid rather than filled: 0% sits at x = -250 and 100% at x = 0, so 40% gives
         // -150.
@@ -29,7 +29,7 @@ public class ExpSetter : MonoBehaviour
 
     void OnExpChanged(int exp)
     {
-        levelText.text = string.Format("{0}", AccountRecord.Instance.LevelIndex + 1);
+        levelText.text = string.Format("{0}", AccountRecord.Instance.LevelOrder);
         expText.text = string.Format("{0}%", AccountRecord.Instance.ExpPer);
         progress.rectTransform.anchoredPosition = new Vector2(-250 + (AccountRecord.Instance.ExpPer / 100.0f * 250), 0);
     }

@@ -37,8 +37,7 @@ public class FeverBounsText : MonoBehaviour
         numberText.font = fonts[1];
         tweener = DOTween.To((value) =>
         {
-            double i = System.Math.Floor(value);
-            numberText.text = CustomUtil.ThousandSystem(i);
+            numberText.text = CustomUtil.ThousandSystem(System.Math.Floor(value));
         },
         feverBouns, v, 0.4f).OnComplete(
         () =>

@@ -111,8 +111,7 @@ public class GameFinishDialog : Dialog<GameFinishDialogContext>
         // SetUpdate(true) keeps it running when time scale is zero.
         DOTween.To(value =>
         {
-            double num = Math.Floor(value);
-            scoreText.text = CustomUtil.ThousandSystem(num);
+            scoreText.text = CustomUtil.ThousandSystem(Math.Floor(value));
         }, 0, v, 0.75f)
           .SetUpdate(true)
           .OnComplete(() =>
@@ -182,8 +181,8 @@ public class GameFinishDialog : Dialog<GameFinishDialogContext>
     {
         // One particle per digit after the first: a score of 12345 spawns 4, a single-digit score
         // spawns none.
-        int len = dialogContext.scoreInfo.score.ToString().Length - 1;
-        for (int i = 0; i < len; i++)
+        int particleCount = dialogContext.scoreInfo.score.ToString().Length - 1;
+        for (int i = 0; i < particleCount; i++)
         {
             Instantiate(scoreParticle, particleGroup);
         }

@@ -94,7 +94,7 @@ public class GameplayRules : Singleton<GameplayRules>
 
     public float GetComboMultiplier(int combo)
     {
-        return configs.ComboBase + configs.ComboMultiplier * (float)combo;
+        return configs.ComboBase + configs.ComboMultiplier * combo;
     }
 
     private int GetConnectBasicScore(int count)
@@ -174,7 +174,7 @@ public class GameplayRules : Singleton<GameplayRules>
             BasicExp last = configs.BasicExps.Last();
             if (scores >= last.ScoreMax * 10000)
             {
-                int multiple = (int)(scores - last.ScoreMax * 10000) / 1000000 + 1;
+                int multiple = (scores - last.ScoreMax * 10000) / 1000000 + 1;
                 baseExp = last.Exp + configs.ExpAddValue * multiple;
             }
             else
@@ -183,7 +183,7 @@ public class GameplayRules : Singleton<GameplayRules>
             }
         }
 
-        int expBubbleExp = (int)(configs.ExpBubble * expBubbleCount);
+        int expBubbleExp = configs.ExpBubble * expBubbleCount;
         float exchangeExp = isExpProp ? baseExp * configs.ExpProp / 100f : 0;
         return (int)(baseExp + expBubbleExp + exchangeExp);
     }

@@ -73,9 +73,9 @@ public class GiftManager
     /// <returns></returns>
     public bool CanSendHeart(string userId)
     {
-        bool bResult = SendTimeDic.ContainsKey(userId);
+        bool hasSendTime = SendTimeDic.ContainsKey(userId);
         // More than 3600 seconds must have passed; at exactly one hour the send is still refused.
-        return !bResult || (bResult && TimeUtil.GetCurrentUnixTimeStamp() - SendTimeDic[userId] > TimeLimit);
+        return !hasSendTime || (hasSendTime && TimeUtil.GetCurrentUnixTimeStamp() - SendTimeDic[userId] > TimeLimit);
     }
 
     private string ConvertToJson()
@@ -94,10 +94,10 @@ public class GiftManager
     private Dictionary<string, int> Parse(string jsonStr)
     {
         Dictionary<string, int> dic = new Dictionary<string, int>();
-        JSONArray jsonObject = JSONNode.Parse(jsonStr).AsArray;
-        for (int i = 0; i < jsonObject.Count; i++)
+        JSONArray jsonArray = JSONNode.Parse(jsonStr).AsArray;
+        for (int i = 0; i < jsonArray.Count; i++)
         {
-            JSONObject node = jsonObject[i].AsObject;
+            JSONObject node = jsonArray[i].AsObject;
             // Dictionary.Add throws on a repeated id, so a stored array must not contain the same
             // id twice.
             dic.Add(node["i"], node["t"]);

@@ -178,8 +178,8 @@ public class LevelTicketDialog : Dialog<LevelTicketDialogContext>
         proTxt.text = $"{dialogContext.Character.LevelProgress}%";
         // The bar is moved rather than resized. For example, a width of 400 and 25% progress gives
         // an x offset of 100.
-        var current = levelPro.sizeDelta.x * (dialogContext.Character.LevelProgress / 100f);
-        levelPro.anchoredPosition = new Vector2(current, levelPro.anchoredPosition.y);
+        var offsetX = levelPro.sizeDelta.x * (dialogContext.Character.LevelProgress / 100f);
+        levelPro.anchoredPosition = new Vector2(offsetX, levelPro.anchoredPosition.y);
         CheckLevelIsFull(dialogContext.Character);
     }
 
@@ -187,8 +187,8 @@ public class LevelTicketDialog : Dialog<LevelTicketDialogContext>
     {
         levelCount.text = $"{dialogContext.Character.SkillLevel}/{dialogContext.Character.MaxSkillLevel}";
         proTxt.text = $"{dialogContext.Character.SkillProgress}%";
-        var current = levelPro.sizeDelta.x * (dialogContext.Character.SkillProgress / 100f);
-        levelPro.anchoredPosition = new Vector2(current, levelPro.anchoredPosition.y);
+        var offsetX = levelPro.sizeDelta.x * (dialogContext.Character.SkillProgress / 100f);
+        levelPro.anchoredPosition = new Vector2(offsetX, levelPro.anchoredPosition.y);
         CheckSkillIsFull(dialogContext.Character);
     }
 

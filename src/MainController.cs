@@ -152,11 +152,11 @@ public class MainController : BaseController
         }
 
         //300秒=5分钟
-        int cd = 300;
+        int uploadCooldown = 300;
         int lastUploadTime = PlayerPrefs.GetInt("user_upload_friends_last_time", 0);
         // New logins always upload; otherwise at most once per 300 s, timed from the last success,
         // so failures retry on the next home visit.
-        if (isNewLogin || Utils.TimeUtil.GetCurrentUnixTimeStamp() - lastUploadTime > cd)
+        if (isNewLogin || Utils.TimeUtil.GetCurrentUnixTimeStamp() - lastUploadTime > uploadCooldown)
         {
             if (isNewLogin)
             {

@@ -41,19 +41,18 @@ public class MissionManager
     private MissionManager()
     {
         var missionsTextAsset = Resources.Load<TextAsset>("Config/missions");
-        JSONNode jsonNode1 = JSON.Parse(missionsTextAsset.text);
-        JSONArray missionInfosJsonArray = jsonNode1["target_types"].AsArray;
+        JSONNode jsonNode = JSON.Parse(missionsTextAsset.text);
+        JSONArray missionInfosJsonArray = jsonNode["target_types"].AsArray;
         this.missionInfos = this.ParseMissionInfos(missionInfosJsonArray);
 
-        List<Mission> allMissionsTemp = new List<Mission>();
-        JSONArray missionJSONArray = jsonNode1["missions"].AsArray;
+        List<Mission> missions = new List<Mission>();
+        JSONArray missionJSONArray = jsonNode["missions"].AsArray;
         for (int i = 0; i < missionJSONArray.Count; i++)
         {
-            Mission m = Mission.Parse(missionJSONArray[i]);
-            allMissionsTemp.Add(m);
+            missions.Add(Mission.Parse(missionJSONArray[i]));
         }
 
-        this.allMissions = allMissionsTemp;
+        this.allMissions = missions;
     }
 
     private Dictionary<MissionType, MissionTypeInfo> ParseMissionInfos(JSONArray jsonArray)

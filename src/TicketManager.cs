@@ -267,18 +267,18 @@ public class TicketManager
     /// <summary>
     /// 发送关卡道具至邮箱
     /// </summary>
-    public void SendLevelTicketToMail(int count, int num)
+    public void SendLevelTicketToMail(int count, int giftIdOffset)
     {
-        // GiftId is the current Unix timestamp plus num, turned into a string. For example, a
-        // timestamp of 1000 and num 2 give "1002". Two calls that read the same timestamp with the
-        // same num produce the same GiftId, so callers sending several gifts at once pass a
-        // different num for each one.
+        // GiftId is the current Unix timestamp plus giftIdOffset, turned into a string. For example,
+        // a timestamp of 1000 and giftIdOffset 2 give "1002". Two calls that read the same timestamp
+        // with the same giftIdOffset produce the same GiftId, so callers sending several gifts at
+        // once pass a different giftIdOffset for each one.
         GameEvents.ReceiveTicket.Invoke(new GiftItem
         {
             UserId = "1234",
             UserName = "System",
             UserPic = null,
-            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + num).ToString(),
+            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + giftIdOffset).ToString(),
             GiftType = (int)GiftType.LevelTicket,
             GiftCount = count,
             Timestamp = 10
@@ -288,7 +288,7 @@ public class TicketManager
     /// <summary>
     /// 发送武将道具至邮箱
     /// </summary>
-    public void SendSkillTicketToMail(int count, int num)
+    public void SendSkillTicketToMail(int count, int giftIdOffset)
     {
         // Every Send method below builds the same gift, differing only in GiftType. The ticket
         // counts above are left unchanged; the gift is only raised on GameEvents.ReceiveTicket.
@@ -297,7 +297,7 @@ public class TicketManager
             UserId = "1234",
             UserName = "System",
             UserPic = null,
-            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + num).ToString(),
+            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + giftIdOffset).ToString(),
             GiftType = (int)GiftType.SkillTicket,
             GiftCount = count,
             Timestamp = 10
@@ -307,14 +307,14 @@ public class TicketManager
     /// <summary>
     /// 发送分数道具至邮箱
     /// </summary>
-    public void SendScoreTicketToMail(int count, int num)
+    public void SendScoreTicketToMail(int count, int giftIdOffset)
     {
         GameEvents.ReceiveTicket.Invoke(new GiftItem
         {
             UserId = "1234",
             UserName = "System",
             UserPic = null,
-            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + num).ToString(),
+            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + giftIdOffset).ToString(),
             GiftType = (int)GiftType.ScoreTicket,
             GiftCount = count,
             Timestamp = 10
@@ -324,14 +324,14 @@ public class TicketManager
     /// <summary>
     /// 发送金币道具至邮箱
     /// </summary>
-    public void SendCoinTicketToMail(int count, int num)
+    public void SendCoinTicketToMail(int count, int giftIdOffset)
     {
         GameEvents.ReceiveTicket.Invoke(new GiftItem
         {
             UserId = "1234",
             UserName = "System",
             UserPic = null,
-            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + num).ToString(),
+            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + giftIdOffset).ToString(),
             GiftType = (int)GiftType.CoinTicket,
             GiftCount = count,
             Timestamp = 10
@@ -341,14 +341,14 @@ public class TicketManager
     /// <summary>
     /// 发送时间道具至邮箱
     /// </summary>
-    public void SendTimeTicketToMail(int count, int num)
+    public void SendTimeTicketToMail(int count, int giftIdOffset)
     {
         GameEvents.ReceiveTicket.Invoke(new GiftItem
         {
             UserId = "1234",
             UserName = "System",
             UserPic = null,
-            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + num).ToString(),
+            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + giftIdOffset).ToString(),
             GiftType = (int)GiftType.TimeTicket,
             GiftCount = count,
             Timestamp = 10
@@ -358,14 +358,14 @@ public class TicketManager
     /// <summary>
     /// 发送爆炸道具至邮箱
     /// </summary>
-    public void SendBubbleTicketToMail(int count, int num)
+    public void SendBubbleTicketToMail(int count, int giftIdOffset)
     {
         GameEvents.ReceiveTicket.Invoke(new GiftItem
         {
             UserId = "1234",
             UserName = "System",
             UserPic = null,
-            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + num).ToString(),
+            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + giftIdOffset).ToString(),
             GiftType = (int)GiftType.BubbleTicket,
             GiftCount = count,
             Timestamp = 10
@@ -375,14 +375,14 @@ public class TicketManager
     /// <summary>
     /// 发送缩减道具至邮箱
     /// </summary>
-    public void SendReduceTicketToMail(int count, int num)
+    public void SendReduceTicketToMail(int count, int giftIdOffset)
     {
         GameEvents.ReceiveTicket.Invoke(new GiftItem
         {
             UserId = "1234",
             UserName = "System",
             UserPic = null,
-            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + num).ToString(),
+            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + giftIdOffset).ToString(),
             GiftType = (int)GiftType.ReduceTicket,
             GiftCount = count,
             Timestamp = 10
@@ -392,14 +392,14 @@ public class TicketManager
     /// <summary>
     /// 发送普通礼包至邮箱
     /// </summary>
-    public void SendNormalChestTicketToMail(int count, int num)
+    public void SendNormalChestTicketToMail(int count, int giftIdOffset)
     {
         GameEvents.ReceiveTicket.Invoke(new GiftItem
         {
             UserId = "1234",
             UserName = "System",
             UserPic = null,
-            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + num).ToString(),
+            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + giftIdOffset).ToString(),
             GiftType = (int)GiftType.NormalChestTicket,
             GiftCount = count,
             Timestamp = 10
@@ -409,14 +409,14 @@ public class TicketManager
     /// <summary>
     /// 发送高级礼包至邮箱
     /// </summary>
-    public void SendPremiumChestTicketToMail(int count, int num)
+    public void SendPremiumChestTicketToMail(int count, int giftIdOffset)
     {
         GameEvents.ReceiveTicket.Invoke(new GiftItem
         {
             UserId = "1234",
             UserName = "System",
             UserPic = null,
-            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + num).ToString(),
+            GiftId = (Utils.TimeUtil.GetCurrentUnixTimeStamp() + giftIdOffset).ToString(),
             GiftType = (int)GiftType.PremiumChestTicket,
             GiftCount = count,
             Timestamp = 10

@@ -32,9 +32,9 @@ public class UpgradeDialog : Dialog<UpgradeDialogContext>
     {
         base.Show();
 
-        levelText.text = string.Format("{0}", ( AccountRecord.Instance.LevelIndex + 1));
+        levelText.text = string.Format("{0}", AccountRecord.Instance.LevelOrder);
         // Single-digit levels are moved 12 units to stay visually centred.
-        if(AccountRecord.Instance.LevelIndex + 1 < 10)
+        if(AccountRecord.Instance.LevelOrder < 10)
         {
             levelGroup.anchoredPosition = new Vector2(12, 0);
         }
