@@ -185,12 +185,12 @@ public class CharacterCollection
         // If the current character has none of the colors, the first four groups fill slots 1 to 4.
         int[] fixedIDs = new int[5];
         int count = 0;
-        foreach (var item in tagCharacters.Values)
+        foreach (var colorIDs in tagCharacters.Values)
         {
-            if(item == currentCharacterColorIDs)
+            if(colorIDs == currentCharacterColorIDs)
                 fixedIDs[0] = CurrentCharacter.ID;
             else if(count < fixedIDs.Length - 1)
-                fixedIDs[++count] = CustomUtil.RandomValue<int>(item);
+                fixedIDs[++count] = CustomUtil.RandomValue<int>(colorIDs);
         }
 
         return fixedIDs;

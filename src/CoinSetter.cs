@@ -13,7 +13,7 @@ public class CoinSetter : MonoBehaviour {
     [SerializeField] private Image light;
     [SerializeField] private float changeSpeed = 200f;
     private Tweener changeTween;
-    private DG.Tweening.Sequence lightSequence;
+    private Sequence lightSequence;
 
 
     private void Start()

@@ -16,7 +16,7 @@ public class DiamondSetter : MonoBehaviour {
     [SerializeField]
     private float changeSpeed = 200f;
     private Tweener changeTween;
-    private DG.Tweening.Sequence lightSequence;
+    private Sequence lightSequence;
 
 
     private void Start()

@@ -161,14 +161,13 @@ public class FingerTouch : MonoBehaviour
 
             // Moving back onto the second-to-last block is treated as a step back; it is only
             // reported when IsReturnable agrees.
-            bool isReturnableToLastSecondBlock = ReferenceEquals(currentBlock, lastSecondBlock);
-            if (isReturnableToLastSecondBlock)
+            bool isOnLastSecondBlock = ReferenceEquals(currentBlock, lastSecondBlock);
+            if (isOnLastSecondBlock)
             {
                 bool isReturnable = IsReturnable(lastBlock, lastSecondBlock, pos);
                 if (isReturnable)
                 {
-                    Block nearestBlock = currentBlock;
-                    CallbackTouched(nearestBlock, pos);
+                    CallbackTouched(currentBlock, pos);
                 }
             }
             else
@@ -294,18 +293,18 @@ public class FingerTouch : MonoBehaviour
     public Block GetNearestBlock(Vector2 pos, List<Block> blocks)
     {
         Block nearestBlock = null;
-        float angle = 360F;
+        float bestAngle = 360F;
         foreach (Block block in blocks)
         {
             Vector2 blockPos = block.transform.position;
             // With no previous block the block itself is used, giving a zero vector, whose angle
             // Vector2.Angle reports as 0.
             Vector2 lastBlockPos = lastBlock ? (Vector2)lastBlock.transform.position : (Vector2)block.transform.position;
-            float result = Vector2.Angle(pos - lastRecordPos, blockPos - lastBlockPos);
-            if (result <= 90F && result < angle)
+            float blockAngle = Vector2.Angle(pos - lastRecordPos, blockPos - lastBlockPos);
+            if (blockAngle <= 90F && blockAngle < bestAngle)
             {
                 nearestBlock = block;
-                angle = result;
+                bestAngle = blockAngle;
             }
         }
         return nearestBlock;

@@ -87,7 +87,7 @@ public class FriendCell : MonoBehaviour
         {
             var seq = DOTween.Sequence();
             seq.Append(CustomUtil.DoGroupFade(sendHeartBtn.gameObject, 0, 0.25f).
-            SetEase(DG.Tweening.Ease.InBack));
+            SetEase(Ease.InBack));
         });
     }
 
@@ -254,7 +254,7 @@ public class FriendList : MonoBehaviour
             int count = models.Count - cellContainers.Count;
             for (int i = 0; i < count; i++)
             {
-                var cellContainer = UnityEngine.GameObject.Instantiate(cellContainerPrefab, scrollContent);
+                var cellContainer = Instantiate(cellContainerPrefab, scrollContent);
                 cellContainers.Add(cellContainer);
             }
         }
@@ -315,13 +315,10 @@ public class FriendList : MonoBehaviour
             //如果这里没有创建Cell， 就去复用池里拿，没有就创建一个新的
             if (i < minCellIndex || i >= maxCellIndex)
             {
-                FriendCell cellElement = GetCellElement(i);
-                cellContainer.Element = cellElement;
+                cellContainer.Element = GetCellElement(i);
             }
 
-            var item = models[i];
-
-            ElementInit(cellContainer, item, i);
+            ElementInit(cellContainer, models[i], i);
         }
 
         //记录下当前显示的cell区域，和minRowIndex有区别

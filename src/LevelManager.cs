@@ -36,7 +36,7 @@ public class LevelManager
     private LevelManager()
     {
         var jsonText = Resources.Load<TextAsset>("Config/levels").text;
-        var jsonData = SimpleJSON.JSON.Parse(jsonText);
+        var jsonData = JSON.Parse(jsonText);
         var levelTargetTypeArrayJsonNode = jsonData["target_types"].AsArray;
         levelTargetInfos = ParseMissionInfos(levelTargetTypeArrayJsonNode);
         List<Level> levelList = new List<Level>();

@@ -13,19 +13,17 @@ public class LevelTypeInfo
     /// </summary>
     public static LevelTypeInfo Parse(JSONNode jsonNode)
     {
-        var typeJsonNode = jsonNode["type"];
-        var typeKey = (string)typeJsonNode;
-        var levelTargetType = GetMissionType(typeKey);
-        var formatNode = jsonNode["format"];
+        var typeKey = (string)jsonNode["type"];
+        var levelTargetType = GetLevelTargetType(typeKey);
         return new LevelTypeInfo
         {
             TypeKey = typeKey,
             LevelTargetType = levelTargetType,
-            TargetFormatText = (string)formatNode
+            TargetFormatText = jsonNode["format"]
         };
     }
 
-    private static LevelTargetType GetMissionType(string typeKey)
+    private static LevelTargetType GetLevelTargetType(string typeKey)
     {
         // Any key not listed below maps to UseSkill, which GameFinish never treats as finished.
         LevelTargetType levelTargetType = LevelTargetType.UseSkill;

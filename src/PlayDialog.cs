@@ -124,7 +124,6 @@ public class PlayDialog : Dialog {
 	private void AddBackSelectedCoins()
 	{
 		var totalCoin = 0;
-		var gameBonusItems = new GameBonusItems();
 		foreach (var itemCell in bonusItemCells) {
 			if (itemCell.hasTicket && itemCell.IsSelected) {
 				AddBackTickets (itemCell.ItemType);

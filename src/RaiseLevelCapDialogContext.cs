@@ -7,5 +7,5 @@ using System;
 public class RaiseLevelCapDialogContext : DialogContext
 {
     public Character character;
-    public System.Action tsumRefreEvent;
+    public Action tsumRefreEvent;
 }

@@ -70,8 +70,8 @@ public class TsumCell : MonoBehaviour
         }
 
         // This sets the tint for uncollected characters; for those, the sprite is the shape.
-        ColorUtility.TryParseHtmlString("#2c0e05", out Color sc);
-        tsumImg.color = IsCollected ? Color.white : sc;
+        ColorUtility.TryParseHtmlString("#2c0e05", out Color uncollectedColor);
+        tsumImg.color = IsCollected ? Color.white : uncollectedColor;
         unHasTagImg.gameObject.SetActive(!IsCollected);
         proFrame.gameObject.SetActive(IsCollected);
         levelText.gameObject.SetActive(IsCollected);

@@ -3,7 +3,7 @@ using System;
 
 public class TsumCollectionDialogContext : DialogContext
 {
-    public System.Action updateTsumImgEvent;
+    public Action updateTsumImgEvent;
 }
 
 
@@ -22,7 +22,7 @@ public class TsumCollectionDialog : Dialog<TsumCollectionDialogContext>
     /// </summary>
     private TsumCell currentCell = null;
 
-    public static void ShowDialog( System.Action updateTsumImgEvent)
+    public static void ShowDialog( Action updateTsumImgEvent)
     {
         TsumCollectionDialogContext context = new TsumCollectionDialogContext
         {

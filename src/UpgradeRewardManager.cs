@@ -17,7 +17,7 @@ public class UpgradeRewardManager
     private const string KEY_REWARDED_LEVEL = "rewarded_lvl";
     private const string KEY_COLLECTED_KEYS = "collected_keys";
     private const int REWARD_LEVEL_INTERVAL = 10;
-    private const int COLLECTION_KEY_X = 20;
+    private const int COLLECTION_CHEST_KEYS = 20;
 
     private static UpgradeRewardManager instance = new UpgradeRewardManager();
     public static UpgradeRewardManager Instance
@@ -158,6 +158,6 @@ public class UpgradeRewardManager
 
     private int GetNextCollectionKeys()
     {
-        return COLLECTION_KEY_X;
+        return COLLECTION_CHEST_KEYS;
     }
 }
