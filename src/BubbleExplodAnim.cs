@@ -54,9 +54,9 @@ public class BubbleExplodAnim : MonoBehaviour
 
         if(trans)
         {
-            // Only the default bubble type shows a count, and its effect object must carry a Text
+            // Only the Normal bubble type shows a count, and its effect object must carry a Text
             // component.
-            if (type == default(BubbleType) && explodCount.HasValue)
+            if (type == BubbleType.Normal && explodCount.HasValue)
                 trans.GetComponent<Text>().text = $"{explodCount.Value}";
             trans.gameObject.SetActive(true);
             trans.localScale = Vector3.zero;

@@ -42,7 +42,7 @@ public class EnergyGroup : MonoBehaviour
     /// </summary>
     private void RefreshEnergy()
     {
-        if (AccountRecord.Instance.Energy < 5)
+        if (AccountRecord.Instance.Energy < AccountRecord.InitEnergy)
         {
             energyText.gameObject.SetActive(false);
             energyTime.gameObject.SetActive(true);

@@ -38,39 +38,39 @@ public class GiftCell : MonoBehaviour
                 nameText.text = giftItem.UserName;
                 giftsNameText.text = "";
                 break;
-            case 2:
+            case (int)GiftType.LevelTicket:
                 giftsNameText.text = $"You got {giftItem.GiftCount} level ticket";
                 nameText.text = "";
                 break;
-            case 3:
+            case (int)GiftType.SkillTicket:
                 giftsNameText.text = $"You got {giftItem.GiftCount} skill ticket";
                 nameText.text = "";
                 break;
-            case 4:
+            case (int)GiftType.ScoreTicket:
                 giftsNameText.text = $"You got {giftItem.GiftCount} score ticket";
                 nameText.text = "";
                 break;
-            case 5:
+            case (int)GiftType.CoinTicket:
                 giftsNameText.text = $"You got {giftItem.GiftCount} coin ticket";
                 nameText.text = "";
                 break;
-            case 6:
+            case (int)GiftType.TimeTicket:
                 giftsNameText.text = $"You got {giftItem.GiftCount} time ticket";
                 nameText.text = "";
                 break;
-            case 7:
+            case (int)GiftType.BubbleTicket:
                 giftsNameText.text = $"You got {giftItem.GiftCount} bubble ticket";
                 nameText.text = "";
                 break;
-            case 8:
+            case (int)GiftType.ReduceTicket:
                 giftsNameText.text = $"You got {giftItem.GiftCount} reduce ticket";
                 nameText.text = "";
                 break;
-            case 9:
+            case (int)GiftType.NormalChestTicket:
                 giftsNameText.text = $"You got {giftItem.GiftCount} normal chest ticket";
                 nameText.text = "";
                 break;
-            case 10:
+            case (int)GiftType.PremiumChestTicket:
                 giftsNameText.text = $"You got {giftItem.GiftCount} premium chest ticket";
                 nameText.text = "";
                 break;
@@ -96,39 +96,39 @@ public class GiftCell : MonoBehaviour
                     OnError = OnCheckError,
                 }.Request(giftIdList);
                 break;
-            case 2:
+            case (int)GiftType.LevelTicket:
                 TicketManager.Instance.GetCharacterLevelTicket(giftItem.GiftCount);
                 CheckLocalGiftSuccess();
                 break;
-            case 3:
+            case (int)GiftType.SkillTicket:
                 TicketManager.Instance.GetCharacterSkillTicket(giftItem.GiftCount);
                 CheckLocalGiftSuccess();
                 break;
-            case 4:
+            case (int)GiftType.ScoreTicket:
                 TicketManager.Instance.GetScoreTicket(giftItem.GiftCount);
                 CheckLocalGiftSuccess();
                 break;
-            case 5:
+            case (int)GiftType.CoinTicket:
                 TicketManager.Instance.GetCoinTicket(giftItem.GiftCount);
                 CheckLocalGiftSuccess();
                 break;
-            case 6:
+            case (int)GiftType.TimeTicket:
                 TicketManager.Instance.GetTimeTicket(giftItem.GiftCount);
                 CheckLocalGiftSuccess();
                 break;
-            case 7:
+            case (int)GiftType.BubbleTicket:
                 TicketManager.Instance.GetBubbleTicket(giftItem.GiftCount);
                 CheckLocalGiftSuccess();
                 break;
-            case 8:
+            case (int)GiftType.ReduceTicket:
                 TicketManager.Instance.GetReduceTicket(giftItem.GiftCount);
                 CheckLocalGiftSuccess();
                 break;
-            case 9:
+            case (int)GiftType.NormalChestTicket:
                 TicketManager.Instance.GetNormalChestTicket(giftItem.GiftCount);
                 CheckLocalGiftSuccess();
                 break;
-            case 10:
+            case (int)GiftType.PremiumChestTicket:
                 TicketManager.Instance.GetPremiumChestTicket(giftItem.GiftCount);
                 CheckLocalGiftSuccess();
                 break;
